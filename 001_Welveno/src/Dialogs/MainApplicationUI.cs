@@ -472,7 +472,7 @@ namespace Welveno.Dialogs {
                 //display the account setup if yes was clicked
                 if (result.Equals(DialogResult.Yes))
                 {
-                    Welveno.Dialogs.CreateNewAccount.SetupAccountForm setupAccount = new Welveno.Dialogs.CreateNewAccount.SetupAccountForm();
+                    Welveno.Dialogs.CreateNewAccount.SetupNewAccountForm setupAccount = new Welveno.Dialogs.CreateNewAccount.SetupNewAccountForm();
                     setupAccount.ShowDialog(this);
                 }
             }
@@ -504,7 +504,7 @@ namespace Welveno.Dialogs {
         private void createNewAccountButton_Click(object sender, System.EventArgs e)
         {
             // Opened without the account check because this is the setup path itself.
-            Welveno.Dialogs.CreateNewAccount.SetupAccountForm setupAccountForm = new Welveno.Dialogs.CreateNewAccount.SetupAccountForm();
+            Welveno.Dialogs.CreateNewAccount.SetupNewAccountForm setupAccountForm = new Welveno.Dialogs.CreateNewAccount.SetupNewAccountForm();
             setupAccountForm.ShowDialog(this);
         }
 
@@ -594,7 +594,7 @@ namespace Welveno.Dialogs {
         private void setupAccountIcon_Click(object sender, EventArgs e)
         {
             // Opened without the account check because this is the setup path itself.
-            Welveno.Dialogs.CreateNewAccount.SetupAccountForm setupAccountForm = new Welveno.Dialogs.CreateNewAccount.SetupAccountForm();
+            Welveno.Dialogs.CreateNewAccount.SetupNewAccountForm setupAccountForm = new Welveno.Dialogs.CreateNewAccount.SetupNewAccountForm();
             setupAccountForm.ShowDialog(this);
         }
 

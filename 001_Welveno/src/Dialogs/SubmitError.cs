@@ -5,7 +5,6 @@ using System.Text;
 using System.Web;
 using System.Web.Mail;
 using Welveno.Preferences;
-using Welveno.Services;
 
 namespace Welveno.Dialogs {
 	public class SubmitError {

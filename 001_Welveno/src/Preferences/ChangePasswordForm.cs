@@ -3,7 +3,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Welveno.Dialogs;
-using Welveno.Services;
 using Welveno.XMLRPC;
 using CookComputing.XmlRpc;
 

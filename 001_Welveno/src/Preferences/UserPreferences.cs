@@ -274,6 +274,41 @@ namespace Welveno.Preferences
 			this.preferencesKey.SetValue("updateInterval",30);
 		}
 
+		/// <summary>
+		/// Reads back every value that createDefaults and save write. Booleans come back as the
+		/// strings "false" or "True", numbers as ints or strings, lastUpdate as ticks.
+		/// </summary>
+		private void loadPreferencesFromRegistry()
+		{
+			this.name = (string)this.preferencesKey.GetValue("name");
+			this.businessName = (string)this.preferencesKey.GetValue("businessName");
+			this.emailAddress = (string)this.preferencesKey.GetValue("emailAddress");
+			this.username = this.readEncryptedValue("username");
+			this.password = this.readEncryptedValue("password");
+			this.primaryPhone = (string)this.preferencesKey.GetValue("primaryPhone");
+			this.primaryFax = (string)this.preferencesKey.GetValue("primaryFax");
+			this.useDefaultCountry = Convert.ToBoolean(this.preferencesKey.GetValue("useDefaultCountry"));
+			this.defaultCountryIndex = Convert.ToInt32(this.preferencesKey.GetValue("defaultCountryIndex"));
+			this.disableAutoCoverPage = Convert.ToBoolean(this.preferencesKey.GetValue("disableAutoCoverPage"));
+			this.useAltEmailAddress = Convert.ToBoolean(this.preferencesKey.GetValue("useAltEmailAddress"));
+			this.altEmailAddress = (string)this.preferencesKey.GetValue("altEmailAddress");
+			this.hostname = (string)this.preferencesKey.GetValue("hostname");
+			this.clientName = this.readEncryptedValue("clientName");
+			this.clientPassword = this.readEncryptedValue("clientPassword");
+			this.referralMedium = (string)this.preferencesKey.GetValue("referralMedium");
+			this.topUpAmountIndex = Convert.ToInt32(this.preferencesKey.GetValue("topUpAmountIndex"));
+			this.billingName = (string)this.preferencesKey.GetValue("billingName");
+			this.billingAddress = (string)this.preferencesKey.GetValue("billingAddress");
+			this.billingZipCode = (string)this.preferencesKey.GetValue("billingZipCode");
+			this.lastUpdateCheck = new DateTime(Convert.ToInt64(this.preferencesKey.GetValue("lastUpdate")));
+			this.updateCheckInterval = Convert.ToInt32(this.preferencesKey.GetValue("updateInterval"));
+		}
+
+		private string readEncryptedValue(string valueName)
+		{
+			return new string(this.convertBytesToChars(this.decrypt((byte[])this.preferencesKey.GetValue(valueName))));
+		}
+
 		public void save()
 		{
 			

@@ -6,7 +6,7 @@ namespace Welveno.XMLRPC
 
     [XmlRpcUrlAttribute("dummyURL")] // We don't need a URL defined here - we can set it dynamically before the XML-RPC call
 
-    interface IAlneNix
+    interface IAlneNix : IXmlRpcProxy
     {
         /// <summary>
         /// The attribute string is the exact XML-RPC method name sent on the wire, so renaming the

@@ -65,7 +65,7 @@ namespace Welveno.Dialogs.CreateNewAccount {
 				termsAndConditionsThread.Start();
 			}
 			catch(Exception e) { 
-				SubmitBug.SubmitError.SubmitBug(e.Message, e.StackTrace);
+				SubmitError.SubmitBug(e.Message, e.StackTrace);
 				string error = "Error";
 				MessageBox.Show(this, e.Message, error, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				this.Close();

@@ -41,6 +41,8 @@ namespace Welveno.Dialogs.SendFax {
         private PreparedFaxInfo preparedFaxInfo = null;
         private CalculatedFaxCost calculatedCost = null;
 
+        private FaxProgressEnum currentProgress = FaxProgressEnum.READY_TO_UPLOAD;
+
         private FaxData() {
             UserPreferences preferences = UserPreferences.instance();
 
@@ -168,6 +170,12 @@ namespace Welveno.Dialogs.SendFax {
             set { this.calculatedCost = value; }
         }
 
+
+        public FaxProgressEnum CurrentProgress
+        {
+            get { return this.currentProgress; }
+            set { this.currentProgress = value; }
+        }
 
         public bool isExtensionSupported(String extension) {
             // The argument is lowercased but the lookup is case-sensitive, so only extensions the

@@ -3,8 +3,13 @@ using SCPLib;
 
 namespace Welveno.Dialogs.SendFax
 {
-	public class FileUploader
+	public class FileUploader : System.Windows.Forms.UserControl
 	{
+		/// <summary>
+		/// Raised once uploadFiles has sent every file, failed if the SCP control reported an error.
+		/// </summary>
+		public event FileUploaderEventHandler FileUploadComplete;
+
 		private String user;
 		private String pass;
 		private String host;
@@ -12,6 +17,29 @@ namespace Welveno.Dialogs.SendFax
 		private String[] destFiles;
 		private MySCP scpClient;
 		private int completeCount;
+		private String error;
+
+		public FileUploader()
+		{
+			scpClient = new MySCP();
+			scpClient.OnError += new _IMySCPEvents_OnErrorEventHandler(this.OnSCPError);
+			scpClient.OnProcessFile += new _IMySCPEvents_OnProcessFileEventHandler(this.OnProcessFile);
+			scpClient.OnComplete += new _IMySCPEvents_OnCompleteEventHandler(this.OnComplete);
+		}
+
+		public FileUploader(String user, String pass, String host, String[] srcFiles, String[] destFiles) : this()
+		{
+			this.user = user;
+			this.pass = pass;
+			this.host = host;
+			this.srcFiles = srcFiles;
+			this.destFiles = destFiles;
+		}
+
+		public String[] getRemoteFileNames()
+		{
+			return destFiles;
+		}
 
 		/// <summary>
 		/// Sends each file over port 22 one at a time, waiting for each transfer before starting
@@ -24,6 +52,10 @@ namespace Welveno.Dialogs.SendFax
 				scpClient.SendFile(host,22,user,pass,srcFiles[i],destFiles[i]);
 				scpClient.WaitForComplete();
 			}
+			if (FileUploadComplete != null)
+			{
+				FileUploadComplete(this, error == null, error == null ? "File(s) successfully uploaded" : error);
+			}
 		}
 
 		public void cancel()
@@ -34,6 +66,7 @@ namespace Welveno.Dialogs.SendFax
 		private void OnSCPError(int i, string s)
 		{
 			//error
+			error = s;
 			completeCount = srcFiles.Length;
 		}
 
