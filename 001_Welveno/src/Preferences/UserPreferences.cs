@@ -347,7 +347,7 @@ namespace Welveno.Preferences
 			string [] subKeys = welvenoKey.GetSubKeyNames();
 			foreach(String subkey in subKeys)
 			{
-				if (subkey.Equals(preferencesKeyName))
+				if (subkey.Equals(preferencesKeyName, StringComparison.OrdinalIgnoreCase))
 				{
 					prefsExist = true;
 					break;
@@ -363,7 +363,7 @@ namespace Welveno.Preferences
 			bool exists = false;
 			foreach(string keyName in keyNames)
 			{
-				if (keyName.Equals(welvenoKeyName))
+				if (keyName.Equals(welvenoKeyName, StringComparison.OrdinalIgnoreCase))
 				{
 					exists = true;
 					break;
