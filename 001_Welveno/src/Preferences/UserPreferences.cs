@@ -187,7 +187,6 @@ namespace Welveno.Preferences
 			{
 				theInstance = new UserPreferences();
 			}
-			theInstance.loadPreferences();
 
 			return theInstance;
 		}
