@@ -131,6 +131,8 @@ namespace FaxService
 			UserPreferences preferences = UserPreferences.instance();
 			preferences.HostName = Url;
 			preferences.save();
+			// Mono writes registry changes out a few seconds later; a Welveno started now must read this one
+			Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE").OpenSubKey("Welveno").OpenSubKey("Settings").Flush();
 
 			Directory.CreateDirectory(preparedFolder);
 			listener = new HttpListener();
