@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using CookComputing.XmlRpc;
+using FaxService;
+using Microsoft.Win32;
+using Welveno.Datatypes;
+using Welveno.Dialogs.CreateNewAccount;
+using Welveno.Dialogs.SendFax;
+using Welveno.Preferences;
+using Welveno.XMLRPC;
+using Xunit;
+
+namespace Welveno.Tests
+{
+	/// <summary>
+	/// The rules, branches and error paths that the jobs rest on.
+	/// </summary>
+	public class RuleTests
+	{
+		[Fact]
+		public void SettingsComeBackFromTheRegistryWithTheLoginEncrypted()
+		{
+			Support.NewAccount(0);
+			UserPreferences preferences = UserPreferences.instance();
+			preferences.UseDefaultCountry = true;
+			preferences.DefaultCountryIndex = 2;
+			preferences.DisableAutoCoverPage = true;
+			preferences.TopUpAmountIndex = 1;
+			preferences.BillingZipCode = "90210";
+			preferences.LastUpdateCheck = new DateTime(2026, 1, 2, 3, 4, 5);
+			preferences.save();
+
+			RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE").OpenSubKey("Welveno").OpenSubKey("Settings");
+			byte[] storedUsername = (byte[])key.GetValue("username");
+			Assert.NotEqual(System.Text.Encoding.ASCII.GetBytes(preferences.Username), storedUsername);
+			Assert.Equal(0, storedUsername.Length % 8);
+
+			UserPreferences reloaded = UserPreferences.instance();
+			reloaded.reload();
+			Assert.Equal(preferences.Username, reloaded.Username);
+			Assert.Equal("secret", reloaded.Password);
+			Assert.Equal("CLIENT_NAME", reloaded.ClientName);
+			Assert.Equal("CLIENT_PASSWORD", reloaded.ClientPassword);
+			Assert.True(reloaded.UseDefaultCountry);
+			Assert.Equal(2, reloaded.DefaultCountryIndex);
+			Assert.True(reloaded.DisableAutoCoverPage);
+			Assert.False(reloaded.UseAltEmailAdddress);
+			Assert.Equal(1, reloaded.TopUpAmountIndex);
+			Assert.Equal("90210", reloaded.BillingZipCode);
+			Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5), reloaded.LastUpdateCheck);
+			Assert.Equal(30, reloaded.UpdateCheckInterval);
+		}
+
+		[Fact]
+		public void ChangePasswordKeepsThePasswordWhenTheServiceRefuses()
+		{
+			Account account = Support.NewAccount(0);
+			ChangePasswordForm form = new ChangePasswordForm();
+			Support.Field<TextBox>(form, "oldPassTextbox").Text = "wrong";
+			Support.Field<TextBox>(form, "newPassTextbox").Text = "newsecret";
+			Support.Field<TextBox>(form, "confirmPassTextbox").Text = "newsecret";
+
+			List<string> boxes = Support.AnswerMessageBoxes(DialogResult.OK);
+			Support.Click(form, "changeButton_Click");
+
+			Assert.Contains("not correct", boxes[0]);
+			Assert.Equal("secret", account.Password);
+			Assert.Equal("secret", UserPreferences.instance().Password);
+		}
+
+		[Fact]
+		public void RepliesWithStatusZeroGiveTheErrorAndLeaveThePayload()
+		{
+			XmlRpcStruct reply = new XmlRpcStruct();
+			reply.Add("Status", 0);
+			reply.Add("Error", "Not served");
+			reply.Add("CountryId", 4);
+
+			SupportedCountry country = new SupportedCountry(reply);
+			Assert.False(country.Status);
+			Assert.Equal("Not served", country.Error);
+			Assert.Equal(0, country.CountryId);
+			Assert.Null(country.Country);
+
+			CalculatedFaxCost cost = new CalculatedFaxCost(reply);
+			Assert.Equal("Not served", cost.Error);
+			Assert.Equal(0, cost.PagesUploaded);
+		}
+
+		[Fact]
+		public void EvbeBexJobTakesABlankFaxStatusIdAsASpace()
+		{
+			Account account = Support.NewAccount(0);
+			FaxJob job = JobTests.failedJob(account, "Blank status", 0.10);
+			job.FaxStatusId = "S";
+			UserPreferences preferences = UserPreferences.instance();
+			XmlRpcStruct reply = new EvbeBexClient().getEvbeBexJob(preferences.Username, preferences.Password, job.Id);
+
+			Assert.Equal('S', new EvbeBexJob(reply).FaxStatusId);
+			reply["FaxStatusId"] = " ";
+			EvbeBexJob blank = new EvbeBexJob(reply);
+			Assert.Equal(' ', blank.FaxStatusId);
+			Assert.Equal(0.10f, blank.USDPricePaid);
+		}
+
+		[Fact]
+		public void XmlRpcClientTypesItsArraysAndThrowsFaults()
+		{
+			EvbeBexClient client = new EvbeBexClient();
+
+			XmlRpcStruct extensions = client.getSupportedFileExtensions();
+			Assert.Equal(new String[] { "txt" }, (String[])extensions["ConversionExtensions"]);
+			XmlRpcStruct[] countries = client.getSupportedCountryList();
+			Assert.Equal(44, new SupportedCountry(countries[1]).CountryCode);
+			Assert.Equal(0, Convert.ToInt32(countries[3]["Status"]));
+
+			Exception fault = Assert.ThrowsAny<Exception>(delegate() { client.getStatusCodes(); });
+			Assert.Contains("Unknown method AlneNix/getStatusCodes", fault.Message);
+		}
+
+		[Fact]
+		public void SelectFilesRefusesUnsupportedTypesAndDuplicates()
+		{
+			Support.NewAccount(0);
+			FaxData.instance().reset();
+			SelectFilesToFaxPage page = new SelectFilesToFaxPage();
+			ListView list = Support.Field<ListView>(page, "fileList");
+			string pdf = Support.Pdf("choose.pdf", 1);
+
+			List<string> boxes = Support.AnswerMessageBoxes(DialogResult.OK);
+			Support.Call(page, "addToFileList", new object[] { new string[] { pdf, Support.TempFile("choose.doc", "x"), Support.TempFile("choose.txt", "x") } });
+			Assert.Equal("Files with extension .doc are not supported", boxes[0]);
+			Assert.Equal(1, list.Items.Count);
+
+			Support.Call(page, "addToFileList", new object[] { new string[] { pdf } });
+			Assert.Equal(1, list.Items.Count);
+
+			CheckBox allowDuplicates = Support.Field<CheckBox>(page, "allowDuplicatesCheckBox");
+			allowDuplicates.Checked = true;
+			Support.Call(page, "addToFileList", new object[] { new string[] { pdf } });
+			Assert.Equal(2, list.Items.Count);
+			allowDuplicates.Checked = false;
+			Assert.Equal(1, list.Items.Count);
+		}
+
+		[Fact]
+		public void SetupAccountRefusesMismatchesAndTakenUsernames()
+		{
+			Account existing = Support.NewAccount(0);
+			SetupNewAccountForm form = new SetupNewAccountForm();
+			JobTests.fillAccountForm(form, "mismatch" + DateTime.Now.Ticks, "pass1", "pass2", "a@example.com", "b@example.com");
+
+			List<string> boxes = Support.AnswerMessageBoxes(DialogResult.OK);
+			Support.Click(form, "createAccountButton_Click");
+			Assert.Equal("Could not create a new account for the following reason(s):\r\n\t(1) Passwords do not match\r\n\t(2) Email addresses do not match", boxes[0]);
+
+			JobTests.fillAccountForm(form, existing.Username, "pass1", "pass1", "a@example.com", "a@example.com");
+			boxes = Support.AnswerMessageBoxes(DialogResult.Yes, DialogResult.OK);
+			Support.Click(form, "createAccountButton_Click");
+			Assert.Contains("already taken", boxes[1]);
+			Assert.Equal("secret", existing.Password);
+			Assert.Equal("secret", UserPreferences.instance().Password);
+		}
+
+		[Fact]
+		public void SendStopsAtTheBalanceCheckWhenCreditIsShort()
+		{
+			Account account = Support.NewAccount(0);
+			int jobs = Support.Server.Jobs.Count;
+			JobTests.faxTo("2071234567", Support.Pdf("short.pdf", 1));
+			FaxUploadAndSendForm form = new FaxUploadAndSendForm();
+
+			// offered to buy credit: yes, then the purchase form is closed unpaid
+			bool offered = false;
+			Support.WhenShown<Welveno.Dialogs.AddFaxCredit.AddSolveNixCreditForm>(delegate(Welveno.Dialogs.AddFaxCredit.AddSolveNixCreditForm credit)
+			{
+				offered = true;
+				credit.Close();
+			});
+			List<string> boxes = Support.AnswerMessageBoxes(DialogResult.Yes, DialogResult.OK);
+			Support.Call(form, "uploadAndSendFax");
+
+			Assert.Contains("The cost of this fax is $0.12", boxes[0]);
+			Assert.True(offered);
+			Assert.Contains("insufficient credit", boxes[1]);
+			Assert.Equal(jobs, Support.Server.Jobs.Count);
+			Assert.Equal(0.0, account.Balance);
+			Button send = Support.Field<Button>(form, "sendButton");
+			Assert.Equal("Send", send.Text);
+			Assert.True(send.Enabled);
+		}
+
+		[Fact]
+		public void UploadFailsWhenTheUploadServerRefusesTheLogin()
+		{
+			FileUploader uploader = new FileUploader("CLIENT_NAME", "wrong password", "localhost",
+				new string[] { Support.TempFile("refused.txt", "x") }, new string[] { "refused.txt" });
+			bool? success = null;
+			string message = null;
+			uploader.FileUploadComplete += delegate(object source, bool ok, string text)
+			{
+				success = ok;
+				message = text;
+			};
+
+			uploader.uploadFiles();
+
+			Assert.False(success.Value);
+			Assert.Contains("denied", message);
+		}
+	}
+}
