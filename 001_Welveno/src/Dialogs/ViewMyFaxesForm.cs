@@ -65,6 +65,8 @@ namespace Welveno.Dialogs {
 
 			client = new EvbeBexClient();
 
+			// The loading thread adds its nodes through Invoke, which needs the window handle.
+			CreateHandle();
 			load();
 		}
 
