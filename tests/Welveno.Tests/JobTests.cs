@@ -14,6 +14,7 @@ namespace Welveno.Tests
 	/// <summary>
 	/// One test a job of the program, each through its forms as the program opens them.
 	/// </summary>
+	[Collection("Welveno")]
 	public class JobTests
 	{
 		[Fact]

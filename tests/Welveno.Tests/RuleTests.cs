@@ -16,6 +16,7 @@ namespace Welveno.Tests
 	/// <summary>
 	/// The rules, branches and error paths that the jobs rest on.
 	/// </summary>
+	[Collection("Welveno")]
 	public class RuleTests
 	{
 		[Fact]

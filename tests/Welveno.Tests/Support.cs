@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -13,6 +14,34 @@ using Xunit;
 
 namespace Welveno.Tests
 {
+	/// <summary>
+	/// Every test class shares it. Mono's window table keeps each control that got a window
+	/// alive to the end, where its finalizer runs after GDI+ is shut down and crashes the runner:
+	/// after the last test those finalizers are called off, and the rest run while GDI+ is up.
+	/// </summary>
+	[CollectionDefinition("Welveno")]
+	public class Finalizing : ICollectionFixture<Finalizing>, IDisposable
+	{
+		public void Dispose()
+		{
+			Hashtable windows = (Hashtable)typeof(NativeWindow).GetField("window_collection", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			lock (windows)
+			{
+				foreach (NativeWindow window in windows.Values)
+				{
+					Control control = Control.FromHandle(window.Handle);
+					if (control != null)
+						GC.SuppressFinalize(control);
+					if (control is Form)
+						foreach (Form owned in ((Form)control).OwnedForms)
+							GC.SuppressFinalize(owned);
+				}
+			}
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+		}
+	}
+
 	/// <summary>
 	/// The fax-service stand-in hosted in this process on port 80, started once over fresh
 	/// settings, and what the tests share to drive the program's forms.
@@ -143,7 +172,8 @@ namespace Welveno.Tests
 			thread.Start();
 		}
 
-		private static List<Form> handled = new List<Form>();
+		// handles, not forms: a form kept alive to the end is finalized after Mono's shutdown of GDI+
+		private static List<IntPtr> handled = new List<IntPtr>();
 
 		private static Form waitForForm(string typeName)
 		{
@@ -160,9 +190,9 @@ namespace Welveno.Tests
 				}
 				foreach (Form form in open)
 				{
-					if (form != null && form.GetType().Name == typeName && form.Visible && form.IsHandleCreated && !handled.Contains(form))
+					if (form != null && form.GetType().Name == typeName && form.Visible && form.IsHandleCreated && !handled.Contains(form.Handle))
 					{
-						handled.Add(form);
+						handled.Add(form.Handle);
 						return form;
 					}
 				}
