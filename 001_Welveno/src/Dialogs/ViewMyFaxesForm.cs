@@ -392,7 +392,9 @@ namespace Welveno.Dialogs {
 			EvbeBexClient xmlrpcClient = new EvbeBexClient();
 			UserPreferences pref = UserPreferences.instance();
 			
-			faxTreeView.Nodes.Clear();
+			// Cleared on the UI thread like the nodes are added: measuring the old nodes from this
+			// thread while the tree is painted crashed the graphics library.
+			faxTreeView.Invoke(new MethodInvoker(faxTreeView.Nodes.Clear));
 			clearDetailedView();
 
 			//Get All FaxStatusCodes Nodes first then add MyFaxes to the appropriate Status Node
