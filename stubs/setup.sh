@@ -5,7 +5,7 @@
 # (CLIENT_NAME / CLIENT_PASSWORD), which FileUploader sends the documents to by SCP.
 set -euo pipefail
 
-packages="mono-complete xvfb xauth openssh-server xdg-utils"
+packages="mono-complete xvfb xauth openssh-server xdg-utils dillo"
 if ! dpkg -s $packages >/dev/null 2>&1; then
 	apt-get update -q
 	DEBIAN_FRONTEND=noninteractive apt-get install -y -q --no-install-recommends $packages

@@ -210,5 +210,23 @@ namespace Welveno.Tests
 			Assert.False(success.Value);
 			Assert.Contains("denied", message);
 		}
+
+		[Fact]
+		public void SendingWithPreviewWaitsForTheNextClickToDeliver()
+		{
+			Support.NewAccount(1);
+			int jobs = Support.Server.Jobs.Count;
+			JobTests.faxTo("2071234567", Support.Pdf("preview.pdf", 1));
+			FaxUploadAndSendForm form = new FaxUploadAndSendForm();
+			Support.Field<CheckBox>(form, "previewFaxCheckbox").Checked = true;
+			Support.Call(form, "uploadAndSendFax");
+
+			Button send = Support.Field<Button>(form, "sendButton");
+			Assert.Equal("Send", send.Text);
+			Assert.Equal(jobs, Support.Server.Jobs.Count);
+			Support.Click(form, "sendButton_Click");
+			Support.WaitUntil(delegate() { return send.Text == "Close"; });
+			Assert.Equal(jobs + 1, Support.Server.Jobs.Count);
+		}
 	}
 }

@@ -671,7 +671,20 @@ namespace Welveno.Dialogs {
 
         private void poweredByPicture_Click(object sender, EventArgs e) {
             // Opens the site through the shell's default handler for the URL.
-            System.Diagnostics.Process.Start("http://www.provider.example");
+            openAddress("http://www.provider.example");
+        }
+
+        /// <summary>
+        /// Opens an address or a document with the shell's handler for it; where the runtime
+        /// refuses that (Mono on Linux), xdg-open opens it.
+        /// </summary>
+        public static void openAddress(string address) {
+            try {
+                System.Diagnostics.Process.Start(address);
+            }
+            catch (Win32Exception) {
+                System.Diagnostics.Process.Start("xdg-open", "\"" + address + "\"");
+            }
         }
         #endregion
 

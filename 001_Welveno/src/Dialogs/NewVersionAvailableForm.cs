@@ -120,7 +120,7 @@ namespace Welveno.Dialogs {
 		#endregion
 
 		private void linkLabel_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e) {
-			System.Diagnostics.Process.Start(downloadUrl);
+			MainApplicationUI.openAddress(downloadUrl);
 		}
 
 		private void closeButton_Click(object sender, System.EventArgs e) {

@@ -595,7 +595,7 @@ namespace Welveno.Dialogs {
 			// other scheme gets the error message instead.
 			if (Uri.TryCreate(job.HTTPFile, UriKind.Absolute, out previewUri)
 				&& (previewUri.Scheme == Uri.UriSchemeHttp || previewUri.Scheme == Uri.UriSchemeHttps)) {
-				System.Diagnostics.Process.Start(previewUri.AbsoluteUri);
+				MainApplicationUI.openAddress(previewUri.AbsoluteUri);
 			}
 			else {
 				MessageBox.Show(this, "The fax preview could not be opened.", "Fax Preview Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -625,7 +625,7 @@ namespace Welveno.Dialogs {
 		}
 
 		private void refundLinkLabel_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e) {
-		    System.Diagnostics.Process.Start("http://www.fax-service.example/PricingFailedFaxes");
+		    MainApplicationUI.openAddress("http://www.fax-service.example/PricingFailedFaxes");
 		}
 	}
 }

@@ -683,7 +683,7 @@ namespace Welveno.Dialogs.AddFaxCredit
 
 		private void securityLabel_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
-			System.Diagnostics.Process.Start("http://www.google.com/search?hl=en&lr=&oi=definer&q=define:ssl-encrypted+session&defl=en");	
+			MainApplicationUI.openAddress("http://www.google.com/search?hl=en&lr=&oi=definer&q=define:ssl-encrypted+session&defl=en");	
 		}
 	}
 }

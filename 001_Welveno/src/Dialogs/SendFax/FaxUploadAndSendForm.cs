@@ -264,7 +264,7 @@ namespace Welveno.Dialogs.SendFax
 			// click only delivers and does not upload again.
 			if(previewFaxCheckbox.Checked)
 			{
-				System.Diagnostics.Process.Start(FaxData.instance().PreparedFaxInfo.HTTPPreparedFile);
+				MainApplicationUI.openAddress(FaxData.instance().PreparedFaxInfo.HTTPPreparedFile);
 				sendButton.Text="Send";
 				sendButton.Enabled = true;
 			}
