@@ -175,10 +175,10 @@ namespace FaxService
 				reply = postBug(new StreamReader(request.InputStream).ReadToEnd());
 				contentType = "text/html";
 			}
-			else if (request.HttpMethod == "GET" && request.Url.AbsolutePath.StartsWith("/prepared/"))
+			else if (request.HttpMethod == "GET")
 			{
 				string file = Path.Combine(preparedFolder, Path.GetFileName(request.Url.AbsolutePath));
-				if (!File.Exists(file))
+				if (!request.Url.AbsolutePath.StartsWith("/prepared/") || !File.Exists(file))
 				{
 					context.Response.StatusCode = 404;
 					return;
