@@ -65,7 +65,7 @@ namespace Welveno.Dialogs.CreateNewAccount {
 			this.MaximizeBox = false;
 			this.Name = "TermsAndConditionsForm";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-			this.Text = "Terms && Conditions";
+			this.Text = "Terms & Conditions";
 			this.ResumeLayout(false);
 
 		}
