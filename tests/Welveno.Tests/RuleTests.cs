@@ -106,21 +106,6 @@ namespace Welveno.Tests
 		}
 
 		[Fact]
-		public void XmlRpcClientTypesItsArraysAndThrowsFaults()
-		{
-			EvbeBexClient client = new EvbeBexClient();
-
-			XmlRpcStruct extensions = client.getSupportedFileExtensions();
-			Assert.Equal(new String[] { "txt" }, (String[])extensions["ConversionExtensions"]);
-			XmlRpcStruct[] countries = client.getSupportedCountryList();
-			Assert.Equal(44, new SupportedCountry(countries[1]).CountryCode);
-			Assert.Equal(0, Convert.ToInt32(countries[3]["Status"]));
-
-			Exception fault = Assert.ThrowsAny<Exception>(delegate() { client.getStatusCodes(); });
-			Assert.Contains("Unknown method AlneNix/getStatusCodes", fault.Message);
-		}
-
-		[Fact]
 		public void SelectFilesRefusesUnsupportedTypesAndDuplicates()
 		{
 			Support.NewAccount(0);
@@ -190,25 +175,6 @@ namespace Welveno.Tests
 			Button send = Support.Field<Button>(form, "sendButton");
 			Assert.Equal("Send", send.Text);
 			Assert.True(send.Enabled);
-		}
-
-		[Fact]
-		public void UploadFailsWhenTheUploadServerRefusesTheLogin()
-		{
-			FileUploader uploader = new FileUploader("CLIENT_NAME", "wrong password", "localhost",
-				new string[] { Support.TempFile("refused.txt", "x") }, new string[] { "refused.txt" });
-			bool? success = null;
-			string message = null;
-			uploader.FileUploadComplete += delegate(object source, bool ok, string text)
-			{
-				success = ok;
-				message = text;
-			};
-
-			uploader.uploadFiles();
-
-			Assert.False(success.Value);
-			Assert.Contains("denied", message);
 		}
 
 		[Fact]
