@@ -384,19 +384,9 @@ namespace Welveno.Dialogs {
 		/// matches its own. Faxes that match no status are not shown.
 		/// </summary>
 		private void LoadTreeNodes() {
-			treeViewTitleLabel.Text = " My Faxes (Refreshing ....)";
-			// Stays disabled until the load finishes, so this button cannot start a second load
-			// meanwhile.
-			refreshAllButton.Enabled=false;
-
 			EvbeBexClient xmlrpcClient = new EvbeBexClient();
 			UserPreferences pref = UserPreferences.instance();
 			
-			// Cleared on the UI thread like the nodes are added: measuring the old nodes from this
-			// thread while the tree is painted crashed the graphics library.
-			faxTreeView.Invoke(new MethodInvoker(faxTreeView.Nodes.Clear));
-			clearDetailedView();
-
 			//Get All FaxStatusCodes Nodes first then add MyFaxes to the appropriate Status Node
 			XmlRpcStruct[] t = xmlrpcClient.getFaxStatusCodes();
 			Hashtable h = new Hashtable();
@@ -439,14 +429,6 @@ namespace Welveno.Dialogs {
 						if (((FaxStatus)allnodes[j].Tag).Description.Equals(info.Description))
 						{
 							TreeNode node = new TreeNode(info.Subject);
-
-							// The status node's text shows the number of faxes below it,
-							// so update the count before the child node is added.
-							string nodeDescription = allnodes[j].Text.Split('(')[0];
-							// Split drops the previous " (n)" suffix before the new count is
-							// written, e.g. "Failed (2)" becomes "Failed (3)".
-							allnodes[j].Text = nodeDescription.Trim() + " (" + (allnodes[j].Nodes.Count + 1) + ")";
-
 							node.Tag = info;
 
 							// Need to invoke the thread from a different delegate!
@@ -459,9 +441,12 @@ namespace Welveno.Dialogs {
 				}
 			}
 
+			faxTreeView.Invoke(new MethodInvoker(loadFinished));
+		}
+
+		private void loadFinished() {
 			treeViewTitleLabel.Text = " My Faxes";
 			refreshAllButton.Enabled=true;
-
 		}
 
 		/// <summary>
@@ -472,6 +457,12 @@ namespace Welveno.Dialogs {
 			if (nodeToBeAddedTo == null) {
 				faxTreeView.Nodes.Add(nodeToAdd);
 			} else {
+				// The status node's text shows the number of faxes below it,
+				// so update the count before the child node is added.
+				string nodeDescription = nodeToBeAddedTo.Text.Split('(')[0];
+				// Split drops the previous " (n)" suffix before the new count is
+				// written, e.g. "Failed (2)" becomes "Failed (3)".
+				nodeToBeAddedTo.Text = nodeDescription.Trim() + " (" + (nodeToBeAddedTo.Nodes.Count + 1) + ")";
 				nodeToBeAddedTo.Nodes.Add(nodeToAdd);
 			}
 		}
@@ -480,6 +471,15 @@ namespace Welveno.Dialogs {
 		/// Each call starts a new thread, and the tree is cleared and rebuilt from scratch.
 		/// </summary>
 		private void load() {
+			// The controls are changed on the UI thread only: the graphics library crashed when the
+			// loading thread measured their text while the form was painted.
+			treeViewTitleLabel.Text = " My Faxes (Refreshing ....)";
+			// Stays disabled until the load finishes, so this button cannot start a second load
+			// meanwhile.
+			refreshAllButton.Enabled=false;
+			faxTreeView.Nodes.Clear();
+			clearDetailedView();
+
 			Thread oThread = new Thread(new ThreadStart(this.LoadTreeNodes));
 			oThread.Name = "Load Fax Info Thread";
 			oThread.Start();
