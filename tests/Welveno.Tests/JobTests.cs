@@ -43,6 +43,27 @@ namespace Welveno.Tests
 			});
 			Support.Call(main, "checkForUpdates");
 			Assert.False(shownAgain);
+
+			// within the interval nothing is asked, and the last check keeps its time
+			UserPreferences preferences = UserPreferences.instance();
+			DateTime lastCheck = DateTime.Now.AddDays(-1);
+			preferences.LastUpdateCheck = lastCheck;
+			Support.Call(main, "checkForUpdates");
+			Assert.Equal(lastCheck, preferences.LastUpdateCheck);
+
+			// a service that can't be reached skips the check, which stays due
+			string hostName = preferences.HostName;
+			preferences.HostName = "http://localhost:1";
+			forgetLastUpdateCheck();
+			try
+			{
+				Support.Call(main, "checkForUpdates");
+			}
+			finally
+			{
+				preferences.HostName = hostName;
+			}
+			Assert.Equal(DateTime.MinValue, preferences.LastUpdateCheck);
 		}
 
 		private static void forgetLastUpdateCheck()

@@ -60,14 +60,13 @@ namespace Welveno.Dialogs {
         [STAThread]
         static void Main(string[] args)
         {
-            // Built before the try, so exceptions from the constructor, including the launch-file
-            // send flow, are not reported by the handler below.
-            MainApplicationUI mainApplicationUI = new MainApplicationUI(args);
-
             try
             {
-                // Runs before the message loop starts, so any exception here, including a failed
-                // server call, skips Application.Run and goes straight to the error report.
+                // Built inside the try, so exceptions from the constructor, including the
+                // launch-file send flow, are reported by the handler below.
+                MainApplicationUI mainApplicationUI = new MainApplicationUI(args);
+
+                // Runs before the message loop starts; a failed server call skips only the check.
                 mainApplicationUI.checkForUpdates();
                 Application.Run(mainApplicationUI);
             }
@@ -95,7 +94,18 @@ namespace Welveno.Dialogs {
             TimeSpan timeSinceLastUpdateCheckSpan = new TimeSpan(DateTime.Now.Ticks - lastUpdateCheck.Ticks);
             if (timeSinceLastUpdateCheckSpan.Days >= checkForAppUpdateInterval)
             {
-                CookComputing.XmlRpc.XmlRpcStruct versionInfo = evbeBexClient.getVersionInfo();
+                CookComputing.XmlRpc.XmlRpcStruct versionInfo;
+                try
+                {
+                    versionInfo = evbeBexClient.getVersionInfo();
+                }
+                catch (Exception e)
+                {
+                    // The program opens without the check when the service can't be reached; the
+                    // check is made again at the next start.
+                    Console.Out.WriteLine(e);
+                    return;
+                }
 
                 // Only a status of 1 is acted on; any other status is ignored without a message.
                 if (Convert.ToInt32(versionInfo["Status"]) == 1)
@@ -111,12 +121,12 @@ namespace Welveno.Dialogs {
                         form.ShowDialog(this);
                     }
                 }
-            }
 
-            // Written on every run, even when no server call was made, so the interval is counted
-            // from the most recent launch.
-            userPreferences.LastUpdateCheck = DateTime.Now;
-            userPreferences.save();
+                // Written only when the service was asked, so the interval is counted from the
+                // last check and not from the last launch.
+                userPreferences.LastUpdateCheck = DateTime.Now;
+                userPreferences.save();
+            }
         }
 
 
@@ -589,6 +599,7 @@ namespace Welveno.Dialogs {
 
             Welveno.Dialogs.AddFaxCredit.AddSolveNixCreditForm solveNixCreditForm = new Welveno.Dialogs.AddFaxCredit.AddSolveNixCreditForm();
             solveNixCreditForm.ShowDialog(this);
+            solveNixCreditForm.Dispose();
         }
 
         private void setupAccountIcon_Click(object sender, EventArgs e)
@@ -686,6 +697,7 @@ namespace Welveno.Dialogs {
                 System.Diagnostics.Process.Start("xdg-open", "\"" + address + "\"");
             }
         }
+
         #endregion
 
 
