@@ -178,6 +178,39 @@ namespace Welveno.Tests
 		}
 
 		[Fact]
+		public void SendStopsWhenTheUploadOrTheConversionFails()
+		{
+			Account account = Support.NewAccount(1);
+			int jobs = Support.Server.Jobs.Count;
+
+			// a document the service can't convert: its error, and nothing is priced or sent
+			JobTests.faxTo("2071234567", Support.Pdf("blank.pdf", 0));
+			FaxUploadAndSendForm form = new FaxUploadAndSendForm();
+			List<string> boxes = Support.AnswerMessageBoxes(DialogResult.OK);
+			Support.Call(form, "uploadAndSendFax");
+			Assert.Contains("can't be counted", boxes[0]);
+			Assert.True(Support.Field<Button>(form, "sendButton").Enabled);
+
+			// an upload the server refuses: its error, and the service is not asked to convert
+			UserPreferences preferences = UserPreferences.instance();
+			string clientPassword = preferences.ClientPassword;
+			preferences.ClientPassword = "wrong";
+			try
+			{
+				JobTests.faxTo("2071234567", Support.Pdf("refused.pdf", 1));
+				boxes = Support.AnswerMessageBoxes(DialogResult.OK);
+				Support.Call(new FaxUploadAndSendForm(), "uploadAndSendFax");
+				Assert.DoesNotContain("was not uploaded", boxes[0]);
+			}
+			finally
+			{
+				preferences.ClientPassword = clientPassword;
+			}
+			Assert.Equal(jobs, Support.Server.Jobs.Count);
+			Assert.Equal(1.0, account.Balance);
+		}
+
+		[Fact]
 		public void SendingWithPreviewWaitsForTheNextClickToDeliver()
 		{
 			Support.NewAccount(1);

@@ -698,6 +698,18 @@ namespace Welveno.Dialogs {
             }
         }
 
+        /// <summary>
+        /// Runs a change to a control, or a message box over it, on the control's own thread and
+        /// waits for it; the threads that call the service hand theirs over through it.
+        /// </summary>
+        public static void onControlThread(Control control, MethodInvoker change) {
+            if (control.InvokeRequired) {
+                control.Invoke(change);
+            }
+            else {
+                change();
+            }
+        }
         #endregion
 
 

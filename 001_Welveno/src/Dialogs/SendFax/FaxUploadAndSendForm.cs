@@ -244,20 +244,39 @@ namespace Welveno.Dialogs.SendFax
 		}
 
 		/// <summary>
-		/// Runs on a worker thread started by the send button. Order matters: prepareFax needs the
-		/// remote names that uploadFiles returns, and showCost needs the PreparedFaxInfo that
-		/// prepareFax stores.
+		/// Runs on a worker thread started by the send button, which hands each change to the
+		/// controls to the form's thread. Order matters: prepareFax needs the remote names that
+		/// uploadFiles returns, and showCost needs the PreparedFaxInfo that prepareFax stores.
 		/// </summary>
 		private void uploadAndSendFax()
 		{
-			sendButton.Enabled = false;
-			previewFaxCheckbox.Enabled = false;
-			uploadImage.Visible = true;
-			sendImage.Visible = false;
+			MainApplicationUI.onControlThread(this, delegate()
+			{
+				sendButton.Enabled = false;
+				previewFaxCheckbox.Enabled = false;
+				// Cancel and Back wait until this thread has done with the form.
+				cancelButton.Enabled = false;
+				backButton.Enabled = false;
+				uploadImage.Visible = true;
+				sendImage.Visible = false;
+			});
 			
 			String[] remoteFiles = uploadFiles(FaxData.instance().FileList);
 			
-			prepareFax(remoteFiles);
+			// A failed upload or conversion has shown its error: nothing is priced or sent, and the
+			// controls come back so the user can try again.
+			if(remoteFiles == null || !prepareFax(remoteFiles))
+			{
+				MainApplicationUI.onControlThread(this, delegate()
+				{
+					showFaxSummary();
+					previewFaxCheckbox.Enabled = true;
+					sendButton.Enabled = true;
+					cancelButton.Enabled = true;
+					backButton.Enabled = true;
+				});
+				return;
+			}
 			showCost();
 			
 			// In preview mode the checkbox stays disabled and the button reads "Send", so the next
@@ -265,8 +284,13 @@ namespace Welveno.Dialogs.SendFax
 			if(previewFaxCheckbox.Checked)
 			{
 				MainApplicationUI.openAddress(FaxData.instance().PreparedFaxInfo.HTTPPreparedFile);
-				sendButton.Text="Send";
-				sendButton.Enabled = true;
+				MainApplicationUI.onControlThread(this, delegate()
+				{
+					sendButton.Text="Send";
+					sendButton.Enabled = true;
+					cancelButton.Enabled = true;
+					backButton.Enabled = true;
+				});
 			}
 			else
 			{
@@ -278,12 +302,15 @@ namespace Welveno.Dialogs.SendFax
 		{
 			bool success = false;
 			
-			statusLabel.Text = "Delivering Fax...";
-			sendButton.Enabled = false;
-			cancelButton.Enabled = false;
-			backButton.Enabled = false;
-			uploadImage.Visible = false;
-			sendImage.Visible = true;
+			MainApplicationUI.onControlThread(this, delegate()
+			{
+				statusLabel.Text = "Delivering Fax...";
+				sendButton.Enabled = false;
+				cancelButton.Enabled = false;
+				backButton.Enabled = false;
+				uploadImage.Visible = false;
+				sendImage.Visible = true;
+			});
 
 			EvbeBexClient faxClient = new EvbeBexClient();
 			UserPreferences userPrefs = UserPreferences.instance();
@@ -295,15 +322,19 @@ namespace Welveno.Dialogs.SendFax
 			
 			if(balance < faxCost)
 			{
-				DialogResult result =  MessageBox.Show(this, "You have insufficient SolveNix Credit to send this fax\r\nYour SolveNix Credit balance is "+
-					balance.ToString("$#,###,##0.00")+". The cost of this fax is "+faxCost.ToString("$#,###,##0.00")+
-					"\r\n\r\nWould you like to purchase more credit now?","Insufficient SolveNix Credit",MessageBoxButtons.YesNo,MessageBoxIcon.Exclamation);
-				
-				if(result.Equals(DialogResult.Yes))
+				MainApplicationUI.onControlThread(this, delegate()
 				{
-					AddSolveNixCreditForm creditForm = new AddSolveNixCreditForm();
-					creditForm.ShowDialog();
-				}
+					DialogResult result =  MessageBox.Show(this, "You have insufficient SolveNix Credit to send this fax\r\nYour SolveNix Credit balance is "+
+						balance.ToString("$#,###,##0.00")+". The cost of this fax is "+faxCost.ToString("$#,###,##0.00")+
+						"\r\n\r\nWould you like to purchase more credit now?","Insufficient SolveNix Credit",MessageBoxButtons.YesNo,MessageBoxIcon.Exclamation);
+					
+					if(result.Equals(DialogResult.Yes))
+					{
+						AddSolveNixCreditForm creditForm = new AddSolveNixCreditForm();
+						creditForm.ShowDialog();
+						creditForm.Dispose();
+					}
+				});
 			}
 			
 			// The balance is read again because the top-up dialog may have added credit. Without
@@ -313,7 +344,7 @@ namespace Welveno.Dialogs.SendFax
 			if(balance < faxCost)
 			{
 				String msg = "You have insufficient credit to send this fax. Please add credit\r\nto your SolveNix Credit account";
-				MessageBox.Show(this, msg, "Insufficient Credit", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MainApplicationUI.onControlThread(this, delegate() { MessageBox.Show(this, msg, "Insufficient Credit", MessageBoxButtons.OK, MessageBoxIcon.Error); });
 				success = false;
 			}
 			else
@@ -338,13 +369,16 @@ namespace Welveno.Dialogs.SendFax
 				{
 					String title = "Error Sending Fax";
 					
-					MessageBox.Show(this, (String)res["Error"], title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+					MainApplicationUI.onControlThread(this, delegate() { MessageBox.Show(this, (String)res["Error"], title, MessageBoxButtons.OK, MessageBoxIcon.Error); });
 					success = false;
 				}
 				else
 				{
-					sendButton.Text = "Close";
-					sendButton.Enabled = true;
+					MainApplicationUI.onControlThread(this, delegate()
+					{
+						sendButton.Text = "Close";
+						sendButton.Enabled = true;
+					});
 					success = true;
 				}
 			}
@@ -352,27 +386,33 @@ namespace Welveno.Dialogs.SendFax
 			// Restores the summary and the controls so the user can retry, go back or cancel.
 			if(!success)
 			{
-				showFaxSummary();
-				previewFaxCheckbox.Enabled = true;
-				sendButton.Text = "Send";
-				sendButton.Enabled = true;
-				cancelButton.Enabled = true;
-				backButton.Enabled = true;
-				uploadImage.Visible = true;
-				sendImage.Visible = false;
+				MainApplicationUI.onControlThread(this, delegate()
+				{
+					showFaxSummary();
+					previewFaxCheckbox.Enabled = true;
+					sendButton.Text = "Send";
+					sendButton.Enabled = true;
+					cancelButton.Enabled = true;
+					backButton.Enabled = true;
+					uploadImage.Visible = true;
+					sendImage.Visible = false;
+				});
 			}
 		}
 
 		private void showCost()
 		{
 			getCalculatedCost();
-			statusLabel.Text = "Previewing Fax ...";
-			statusSummaryBox.Clear();
-			CalculatedFaxCost cost = FaxData.instance().CalculatedCost;
-			String pages = "No. of Pages : " + cost.PagesUploaded;
-			// The format gives two decimals with thousands groups, so 1234.5 shows as "$1,234.50".
-			String priceString = "Cost : "+Convert.ToDouble( cost.USDPrice).ToString("$#,###,##0.00");
-			statusSummaryBox.Lines = new String[] {pages, priceString};
+			MainApplicationUI.onControlThread(this, delegate()
+			{
+				statusLabel.Text = "Previewing Fax ...";
+				statusSummaryBox.Clear();
+				CalculatedFaxCost cost = FaxData.instance().CalculatedCost;
+				String pages = "No. of Pages : " + cost.PagesUploaded;
+				// The format gives two decimals with thousands groups, so 1234.5 shows as "$1,234.50".
+				String priceString = "Cost : "+Convert.ToDouble( cost.USDPrice).ToString("$#,###,##0.00");
+				statusSummaryBox.Lines = new String[] {pages, priceString};
+			});
 		}
 
 		private void getCalculatedCost()
@@ -393,9 +433,12 @@ namespace Welveno.Dialogs.SendFax
 			faxData.CalculatedCost = new CalculatedFaxCost(clientProxy.calculateFaxCost(username,password,countryId,faxNumber,previewFile));
 		}
 
-		private void prepareFax(String[] remoteFiles)
+		/// <summary>
+		/// Gives false, once the service's error is shown, when the files could not be prepared.
+		/// </summary>
+		private bool prepareFax(String[] remoteFiles)
 		{
-			statusLabel.Text = "Converting document to fax format ...";
+			MainApplicationUI.onControlThread(this, delegate() { statusLabel.Text = "Converting document to fax format ..."; });
 			String msg;
 
 			EvbeBexClient proxy = new EvbeBexClient();
@@ -405,18 +448,23 @@ namespace Welveno.Dialogs.SendFax
 			{
 				PreparedFaxInfo info = new PreparedFaxInfo(returned);
 				FaxData.instance().PreparedFaxInfo = info;
+				return true;
 			}
 			else
 			{
 				msg = (String) returned["Error"];
-				MessageBox.Show(this, msg, "Error Preparing Fax", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MainApplicationUI.onControlThread(this, delegate() { MessageBox.Show(this, msg, "Error Preparing Fax", MessageBoxButtons.OK, MessageBoxIcon.Error); });
+				return false;
 			}
 
 		}
 		
+		/// <summary>
+		/// Gives the remote names, or null, once the error is shown, when the upload failed.
+		/// </summary>
 		private String[] uploadFiles(String[] srcFiles)
 		{
-			statusLabel.Text = "Uploading documents ...";
+			MainApplicationUI.onControlThread(this, delegate() { statusLabel.Text = "Uploading documents ..."; });
 			UserPreferences userPrefs = UserPreferences.instance();
 			String clientName = userPrefs.ClientName;
 			String clientPass = userPrefs.ClientPassword;
@@ -439,8 +487,18 @@ namespace Welveno.Dialogs.SendFax
 			}
 
 			FileUploader uploader = new FileUploader(clientName,clientPass,host,srcFiles,destFiles);
+			String error = null;
+			uploader.FileUploadComplete += delegate(object source, bool success, string message)
+			{
+				error = success ? null : message;
+			};
 			uploader.uploadFiles();
 			
+			if(error != null)
+			{
+				MainApplicationUI.onControlThread(this, delegate() { MessageBox.Show(this, error, "File Upload Failed", MessageBoxButtons.OK, MessageBoxIcon.Error); });
+				return null;
+			}
 			return destFiles;
 		}
 
@@ -456,6 +514,7 @@ namespace Welveno.Dialogs.SendFax
 			FaxInfoForm faxInfoForm = new FaxInfoForm();
 			this.Hide();
 			faxInfoForm.ShowDialog(this);
+			faxInfoForm.Dispose();
 			this.Close();
 		}
 
@@ -467,6 +526,8 @@ namespace Welveno.Dialogs.SendFax
 			// and does the full upload.
 			if(sendButton.Text.Trim().Equals("Send") && !previewFaxCheckbox.Enabled)
 			{
+				// Disabled here, before the thread starts, so a second click can't start another.
+				sendButton.Enabled = false;
 				System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ThreadStart(this.deliverFax));
 				thread.Name = "Fax Delivery Thread";
 				thread.Start();
@@ -477,6 +538,7 @@ namespace Welveno.Dialogs.SendFax
 			}
 			else
 			{
+				sendButton.Enabled = false;
 				System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ThreadStart(this.uploadAndSendFax));
 				thread.Name = "Fax Sending Thread";
 				thread.Start();

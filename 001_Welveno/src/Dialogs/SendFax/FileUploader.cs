@@ -44,10 +44,11 @@ namespace Welveno.Dialogs.SendFax
 		/// <summary>
 		/// Sends each file over port 22 one at a time, waiting for each transfer before starting
 		/// the next. srcFiles and destFiles are paired by index and must have the same length.
+		/// An error or cancel() counts every file as done, so no later file is sent.
 		/// </summary>
 		public void uploadFiles()
 		{
-			for(int i = 0; i < srcFiles.Length; i++)
+			for(int i = 0; i < srcFiles.Length && completeCount < srcFiles.Length; i++)
 			{
 				scpClient.SendFile(host,22,user,pass,srcFiles[i],destFiles[i]);
 				scpClient.WaitForComplete();
@@ -60,6 +61,7 @@ namespace Welveno.Dialogs.SendFax
 
 		public void cancel()
 		{
+			error = "The upload was cancelled";
 			completeCount = srcFiles.Length;
 		}
 
