@@ -206,6 +206,12 @@ namespace Welveno.Tests
 		public void BuyCreditIsDeclinedUntilPaymentsAreApproved()
 		{
 			Account account = Support.NewAccount(0);
+			// an amount saved when more amounts were listed selects nothing
+			UserPreferences preferences = UserPreferences.instance();
+			preferences.TopUpAmountIndex = 99;
+			preferences.save();
+			Assert.Equal(-1, Support.Field<ComboBox>(new AddSolveNixCreditForm(), "amountsComboBox").SelectedIndex);
+
 			AddSolveNixCreditForm form = creditForm(1);
 
 			List<string> boxes = Support.AnswerMessageBoxes(DialogResult.OK, DialogResult.OK);

@@ -64,6 +64,9 @@ namespace Welveno.Dialogs.AddFaxCredit
 			// The shared client must exist before loadSettings, which uses it to fetch the
 			// purchase amounts.
 			client = new EvbeBexClient();
+			// The balance thread hands the balance to the form's thread, which needs the window
+			// handle.
+			CreateHandle();
 			loadSettings();
 			// This sets the button state once from the values loaded above, since setting them may
 			// happen before any handler runs.
@@ -446,8 +449,23 @@ namespace Welveno.Dialogs.AddFaxCredit
 				// This uses its own client instead of the shared field used on the form's thread.
 				EvbeBexClient xmlRpcClient = new EvbeBexClient();
 				UserPreferences preferences = UserPreferences.instance();
-				SolveNixCreditBalance balance = new SolveNixCreditBalance(xmlRpcClient.getSolveNixCreditBalance(preferences.Username, preferences.Password));
-				this.balanceLabel.Text = balance.USDBalance.ToString("$#,###,###,##0.00");
+				SolveNixCreditBalance balance;
+				try
+				{
+					balance = new SolveNixCreditBalance(xmlRpcClient.getSolveNixCreditBalance(preferences.Username, preferences.Password));
+				}
+				catch (Exception e)
+				{
+					// A balance that can't be had leaves the label blank; a purchase reports its own
+					// errors.
+					Console.Out.WriteLine(e);
+					return;
+				}
+				// The label is set on the form's thread, and not at all once the form is gone.
+				if (this.IsHandleCreated)
+				{
+					this.BeginInvoke(new MethodInvoker(delegate() { this.balanceLabel.Text = balance.USDBalance.ToString("$#,###,###,##0.00"); }));
+				}
 		}
 		private void loadExpDateComboboxes()
 		{
@@ -481,9 +499,12 @@ namespace Welveno.Dialogs.AddFaxCredit
 		{
 			UserPreferences preferences = UserPreferences.instance();
 			preferences.reload();
-			// This throws if the saved index is outside the loaded amounts, for example when fewer
-			// amounts were returned than when it was saved.
-			this.amountsComboBox.SelectedIndex = preferences.TopUpAmountIndex;
+			// A saved index outside the loaded amounts, for example when fewer amounts were returned
+			// than when it was saved, selects nothing.
+			if (preferences.TopUpAmountIndex < this.amountsComboBox.Items.Count)
+			{
+				this.amountsComboBox.SelectedIndex = preferences.TopUpAmountIndex;
+			}
 			// The NOT_SET value from preferences shows as an empty field.
 			this.nameTextbox.Text = (preferences.BillingName.Equals(UserPreferences.NOT_SET) ? "" : preferences.BillingName);
 			this.billingAddressTextBox.Text = (preferences.BillingAddress.Equals(UserPreferences.NOT_SET) ? "" : preferences.BillingAddress);
