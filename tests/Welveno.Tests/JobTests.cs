@@ -80,6 +80,12 @@ namespace Welveno.Tests
 			SetupNewAccountForm form = new SetupNewAccountForm();
 			fillAccountForm(form, username, "pass1", "pass1", "me@example.com", "me@example.com");
 			Assert.True(Support.Field<Button>(form, "createAccountButton").Enabled);
+			// the name is required like the other starred fields, whenever it is typed
+			TextBox name = Support.Field<TextBox>(form, "nameTextbox");
+			name.Text = "";
+			Assert.False(Support.Field<Button>(form, "createAccountButton").Enabled);
+			name.Text = "New User";
+			Assert.True(Support.Field<Button>(form, "createAccountButton").Enabled);
 
 			// confirm the account, then decline buying credit now
 			List<string> boxes = Support.AnswerMessageBoxes(DialogResult.Yes, DialogResult.No);

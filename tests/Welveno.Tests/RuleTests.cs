@@ -150,6 +150,35 @@ namespace Welveno.Tests
 		}
 
 		[Fact]
+		public void TermsLinkShowsTheTermsOrWhyTheyCouldNotBeLoaded()
+		{
+			string terms = null;
+			Support.WhenShown<TermsAndConditionsForm>(delegate(TermsAndConditionsForm form)
+			{
+				terms = Support.Field<TextBox>(form, "termsTextbox").Text;
+				form.Close();
+			});
+			Support.Call(new SetupNewAccountForm(), "termsAndConditionsLink_LinkClicked", null, null);
+			Assert.StartsWith("SolveNix Nice Terms and Conditions", terms);
+
+			UserPreferences preferences = UserPreferences.instance();
+			string hostName = preferences.HostName;
+			preferences.HostName = "http://localhost:1";
+			SetupNewAccountForm unreachable;
+			try
+			{
+				unreachable = new SetupNewAccountForm();
+			}
+			finally
+			{
+				preferences.HostName = hostName;
+			}
+			List<string> boxes = Support.AnswerMessageBoxes(DialogResult.OK);
+			Support.Call(unreachable, "termsAndConditionsLink_LinkClicked", null, null);
+			Assert.StartsWith("Unable to load terms and conditions", boxes[0]);
+		}
+
+		[Fact]
 		public void SendStopsAtTheBalanceCheckWhenCreditIsShort()
 		{
 			Account account = Support.NewAccount(0);

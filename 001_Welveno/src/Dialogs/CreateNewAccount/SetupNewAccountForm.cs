@@ -14,6 +14,7 @@ namespace Welveno.Dialogs.CreateNewAccount {
 	public class SetupNewAccountForm : System.Windows.Forms.Form {
 		private System.Windows.Forms.LinkLabel termsAndConditionsLink;
 		private string termsAndConditions;
+		private string termsAndConditionsError;
 		private System.Threading.Thread termsAndConditionsThread;
 		private System.Windows.Forms.GroupBox loginInfoGroup;
 		private System.Windows.Forms.PictureBox loginInfoIcon;
@@ -55,8 +56,8 @@ namespace Welveno.Dialogs.CreateNewAccount {
 		#region Terms And Conditions 
 		/// <summary>
 		/// Starts the terms download in the background so the dialog can open without waiting. This
-		/// catch only covers creating and starting the thread. An exception thrown inside
-		/// getTermsAndConditions happens on the other thread and never reaches it.
+		/// catch only covers creating and starting the thread. A failed download is kept by
+		/// getTermsAndConditions for the terms link, which shows it.
 		/// </summary>
 		private void loadData() { 
 			try { 
@@ -81,7 +82,7 @@ namespace Welveno.Dialogs.CreateNewAccount {
 			if(result.ContainsKey("TandC"))  
 				termsAndConditions = (string)result["TandC"];
 			else 
-				throw new Exception("Unable to load terms and conditions");
+				termsAndConditionsError = "Unable to load terms and conditions - " + result["Error"];
 		}
 		#endregion
 
@@ -238,6 +239,7 @@ namespace Welveno.Dialogs.CreateNewAccount {
 			this.nameTextbox.Size = new System.Drawing.Size(208, 20);
 			this.nameTextbox.TabIndex = 4;
 			this.nameTextbox.Text = "";
+			this.nameTextbox.TextChanged += new System.EventHandler(this.nameTextbox_TextChanged);
 			// 
 			// nameLabel
 			// 
@@ -420,8 +422,14 @@ namespace Welveno.Dialogs.CreateNewAccount {
 			// Join blocks the UI thread until the background fetch has finished, so the terms
 			// field is never read while it is still being written.
 			termsAndConditionsThread.Join();
+			// A failed download is shown here, on the form's thread.
+			if(termsAndConditions == null) {
+				MessageBox.Show(this, termsAndConditionsError, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
 			TermsAndConditionsForm form = new TermsAndConditionsForm(termsAndConditions);
 			form.ShowDialog(this);
+			form.Dispose();
 		}
 		
 		private void cancelButton_Click(object sender, System.EventArgs e){
@@ -555,6 +563,10 @@ namespace Welveno.Dialogs.CreateNewAccount {
 		}
 
 		private void tandcCheckbox_CheckedChanged(object sender, System.EventArgs e) {
+			updateCreateButtonState();
+		}
+
+		private void nameTextbox_TextChanged(object sender, System.EventArgs e) {
 			updateCreateButtonState();
 		}
 	}
