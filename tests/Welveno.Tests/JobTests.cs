@@ -114,12 +114,19 @@ namespace Welveno.Tests
 		public void ChangeSettingsAndPasswordReachTheServiceAndTheSettings()
 		{
 			Account account = Support.NewAccount(0);
+			// positions stored when the lists were longer select nothing, and the rest still loads
+			UserPreferences stored = UserPreferences.instance();
+			stored.DefaultCountryIndex = 99;
+			stored.TopUpAmountIndex = 99;
+			stored.BillingName = "Card Holder";
+			stored.save();
 			PreferencesForm form = new PreferencesForm();
 			Support.WaitUntil(delegate()
 			{
 				System.Threading.Thread download = Support.Field<System.Threading.Thread>(form, "creditAmountsDownloadThread");
 				return download != null && !download.IsAlive && !Support.Field<bool>(form, "initializing");
 			});
+			Assert.Equal("Card Holder", Support.Field<TextBox>(form, "ccNameBox").Text);
 
 			Support.Field<TextBox>(form, "nameBox").Text = "Changed Name";
 			Support.Field<TextBox>(form, "phoneBox").Text = "5550100";

@@ -700,14 +700,15 @@ namespace Welveno.Dialogs {
 
         /// <summary>
         /// Runs a change to a control, or a message box over it, on the control's own thread and
-        /// waits for it; the threads that call the service hand theirs over through it.
+        /// waits for it; the threads that call the service hand theirs over through it. Once the
+        /// control's window is gone (its dialog closed meanwhile) the change is dropped.
         /// </summary>
         public static void onControlThread(Control control, MethodInvoker change) {
-            if (control.InvokeRequired) {
-                control.Invoke(change);
-            }
-            else {
+            if (!control.InvokeRequired) {
                 change();
+            }
+            else if (control.IsHandleCreated) {
+                control.Invoke(change);
             }
         }
         #endregion

@@ -87,7 +87,9 @@ namespace Welveno.Preferences
 			ApplyButton.Enabled = false;
 
 			// initDialog runs on its own thread, so the constructor returns before the fields or
-			// combo lists are filled.
+			// combo lists are filled. The threads hand their changes to the form's thread, which
+			// needs the window handle.
+			CreateHandle();
 			System.Threading.Thread initThread = new System.Threading.Thread(new System.Threading.ThreadStart(this.initDialog));
 			initThread.Name = "Init Thread";
 			initThread.Start();
@@ -100,20 +102,27 @@ namespace Welveno.Preferences
 			this.initializing = true;
 
 			downloadInfo();
-			updateDialog();
-
-			// An empty name means the stored username was NOT_SET, because updateDialog maps
-			// NOT_SET to "".
-			if (currentUserValue.Text.Trim().Equals(""))
+			// The dialog is filled on the form's thread once both lists are in, so the joins in
+			// updateDialog don't hold that thread up.
+			countryCodeDownloadThread.Join();
+			creditAmountsDownloadThread.Join();
+			MainApplicationUI.onControlThread(this, delegate()
 			{
-				DialogResult res = MessageBox.Show(this, "An account has not yet been set up - would you like to create a new account?", "Create New Account", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
-				if (res.Equals(DialogResult.Yes))
+				updateDialog();
+
+				// An empty name means the stored username was NOT_SET, because updateDialog maps
+				// NOT_SET to "".
+				if (currentUserValue.Text.Trim().Equals(""))
 				{
-					SetupNewAccountForm frmSetupAccount = new SetupNewAccountForm();
-					frmSetupAccount.ShowDialog(this);
-					updateDialog();
+					DialogResult res = MessageBox.Show(this, "An account has not yet been set up - would you like to create a new account?", "Create New Account", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+					if (res.Equals(DialogResult.Yes))
+					{
+						SetupNewAccountForm frmSetupAccount = new SetupNewAccountForm();
+						frmSetupAccount.ShowDialog(this);
+						updateDialog();
+					}
 				}
-			}
+			});
 			this.initializing = false;
 		}
 
@@ -150,7 +159,7 @@ namespace Welveno.Preferences
 					{
 						SupportedCountry sc  = new SupportedCountry(xmlStruct);
 						list.Add(sc);								
-						countryCodeCombo.Items.Add(sc.Country + " (+" + sc.CountryCode + ")");
+						MainApplicationUI.onControlThread(this, delegate() { countryCodeCombo.Items.Add(sc.Country + " (+" + sc.CountryCode + ")"); });
 					}
 				}
 
@@ -162,10 +171,13 @@ namespace Welveno.Preferences
 			catch (Exception exception)
 			{
 				// A failed download is reported and leaves the combo empty or partly filled. The
-				// thread still ends, so the Join in updateDialog returns.
+				// thread still ends, so the Join in initDialog returns.
 				SubmitError.SubmitBug(exception.Message, exception.StackTrace);
-				System.Windows.Forms.MessageBox.Show(this, "An error occurred while contacting the SolveNix Nice Server", "Communications Error", 
-					MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MainApplicationUI.onControlThread(this, delegate()
+				{
+					System.Windows.Forms.MessageBox.Show(this, "An error occurred while contacting the SolveNix Nice Server", "Communications Error", 
+						MessageBoxButtons.OK, MessageBoxIcon.Error);
+				});
 			}
 		}
 
@@ -191,10 +203,13 @@ namespace Welveno.Preferences
 						double amount = Convert.ToDouble(creditAmounts[i].USDAmount) + .0001;
 						double bonusAmount = Convert.ToDouble(creditAmounts[i].USDBonus);
 
-						if (bonusAmount == 0)
-							creditAmountCombo.Items.Add(amount.ToString("$#,###,###,##0.00"));
-						else
-							creditAmountCombo.Items.Add(amount.ToString("$#,###,###,##0.00") + bonusAmount.ToString(" ($#,###,###,##0.00 Bonus Credit)"));
+						MainApplicationUI.onControlThread(this, delegate()
+						{
+							if (bonusAmount == 0)
+								creditAmountCombo.Items.Add(amount.ToString("$#,###,###,##0.00"));
+							else
+								creditAmountCombo.Items.Add(amount.ToString("$#,###,###,##0.00") + bonusAmount.ToString(" ($#,###,###,##0.00 Bonus Credit)"));
+						});
 					}
 				}
 			}
@@ -202,8 +217,11 @@ namespace Welveno.Preferences
 			catch (Exception exception)
 			{
 				SubmitError.SubmitBug(exception.Message, exception.StackTrace);
-				System.Windows.Forms.MessageBox.Show(this, "An error occurred while contacting the SolveNix Nice Server", "Communications Error", 
-					MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MainApplicationUI.onControlThread(this, delegate()
+				{
+					System.Windows.Forms.MessageBox.Show(this, "An error occurred while contacting the SolveNix Nice Server", "Communications Error", 
+						MessageBoxButtons.OK, MessageBoxIcon.Error);
+				});
 			}
 		}
 
@@ -221,7 +239,9 @@ namespace Welveno.Preferences
 			// Make sure the country list is downloaded
 			countryCodeDownloadThread.Join();
 			defaultCountryCheckbox.Checked = instance.UseDefaultCountry;
-			countryCodeCombo.SelectedIndex	= instance.DefaultCountryIndex;
+			// A stored index beyond the list, as when its download failed, selects nothing.
+			if (instance.DefaultCountryIndex < countryCodeCombo.Items.Count)
+				countryCodeCombo.SelectedIndex	= instance.DefaultCountryIndex;
 
 			disableCoverLetterCheckbox.Checked = instance.DisableAutoCoverPage;
 			alternateEmailCheckbox.Checked = instance.UseAltEmailAdddress;
@@ -230,7 +250,8 @@ namespace Welveno.Preferences
 			// Make sure the credit amounts are downloaded
 			creditAmountsDownloadThread.Join();
 			// TopUpAmountIndex is a combo position, which counts only the active credit entries.
-			creditAmountCombo.SelectedIndex = instance.TopUpAmountIndex;
+			if (instance.TopUpAmountIndex < creditAmountCombo.Items.Count)
+				creditAmountCombo.SelectedIndex = instance.TopUpAmountIndex;
 
 			ccAddressBox.Text = instance.BillingAddress.Equals(UserPreferences.NOT_SET) ? "" : instance.BillingAddress ;
 			ccNameBox.Text = instance.BillingName.Equals(UserPreferences.NOT_SET) ? "" : instance.BillingName ;
@@ -843,9 +864,8 @@ namespace Welveno.Preferences
 			frmChangePass.ShowDialog(this);
 
 			UserPreferences instance = UserPreferences.instance();
-			// The username is shown here without the NOT_SET to empty mapping that updateDialog
-			// applies.
-			currentUserValue.Text = instance.Username;
+			// NOT_SET shows as empty, as in updateDialog.
+			currentUserValue.Text = instance.Username.Equals(UserPreferences.NOT_SET) ? "" : instance.Username;
 		}
 
 		private void defaultCountryCheckbox_CheckedChanged(object sender, System.EventArgs e)
