@@ -106,6 +106,23 @@ namespace Welveno.Tests
 		}
 
 		[Fact]
+		public void FaxDataListsThatFailedToDownloadAreDownloadedByTheirReader()
+		{
+			Support.NewAccount(0);
+			UserPreferences preferences = UserPreferences.instance();
+			string hostName = preferences.HostName;
+			preferences.HostName = "http://localhost:1";
+			typeof(FaxData).GetField("theInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			FaxData faxData = FaxData.instance();
+			Support.Field<System.Threading.Thread>(faxData, "countryCodeDownloadThread").Join();
+			Support.Field<System.Threading.Thread>(faxData, "supportedExtensionsDownloadThread").Join();
+			preferences.HostName = hostName;
+
+			Assert.Equal("United Kingdom", faxData.SupportedCountries[1].Country);
+			Assert.True(faxData.isExtensionSupported("pdf"));
+		}
+
+		[Fact]
 		public void SelectFilesRefusesUnsupportedTypesAndDuplicates()
 		{
 			Support.NewAccount(0);

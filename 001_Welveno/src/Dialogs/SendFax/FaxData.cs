@@ -11,7 +11,9 @@ using Welveno.XMLRPC;
 namespace Welveno.Dialogs.SendFax {
     /// <summary>
     /// One shared instance holds the wizard's entries between pages. Creating it starts two
-    /// background downloads, and the members that read their results wait for them.
+    /// background downloads, and the members that read their results wait for them. A download
+    /// that failed in the background is made again by the member that reads it, on the
+    /// caller's thread, which then gets its error.
     /// </summary>
     public class FaxData {
         /// <summary>
@@ -55,11 +57,11 @@ namespace Welveno.Dialogs.SendFax {
             this.coverLetterComments = new String[]{ DEFAULT_COVER_LETTER_COMMENTS };
 
             // Start downloading the countries and the supported extensions
-            countryCodeDownloadThread = new Thread(new System.Threading.ThreadStart(this.downloadCountries));
+            countryCodeDownloadThread = new Thread(delegate() { try { downloadCountries(); } catch (Exception) { } });
             countryCodeDownloadThread.Name = "Download Countries Threads";
             countryCodeDownloadThread.Start();
 
-            supportedExtensionsDownloadThread = new Thread(new System.Threading.ThreadStart(this.downloadExtensions));
+            supportedExtensionsDownloadThread = new Thread(delegate() { try { downloadExtensions(); } catch (Exception) { supportedExtensions = null; } });
             supportedExtensionsDownloadThread.Name = "Supported Extensions Thread";
             supportedExtensionsDownloadThread.Start();            
         }
@@ -97,6 +99,9 @@ namespace Welveno.Dialogs.SendFax {
                 // Blocks the caller until the download thread ends; after that, Join returns at
                 // once.
                 countryCodeDownloadThread.Join();
+                if (supportedCountries == null) {
+                    downloadCountries();
+                }
                 return supportedCountries;
             }
         }
@@ -180,8 +185,7 @@ namespace Welveno.Dialogs.SendFax {
         public bool isExtensionSupported(String extension) {
             // The argument is lowercased but the lookup is case-sensitive, so only extensions the
             // service lists in lower case can match. A null argument throws.
-            supportedExtensionsDownloadThread.Join();
-            return supportedExtensions.Contains(extension.ToLower());
+            return getSupportedExtensions().Contains(extension.ToLower());
         }
 
         private void downloadExtensions() {
@@ -214,10 +218,13 @@ namespace Welveno.Dialogs.SendFax {
         }
 
         /// <summary>
-        /// Unlike isExtensionSupported, this does not wait, so it returns null while the download
-        /// is still running.
+        /// Waits for the download, as SupportedCountries does.
         /// </summary>
         public StringCollection getSupportedExtensions() {
+            supportedExtensionsDownloadThread.Join();
+            if (this.supportedExtensions == null) {
+                downloadExtensions();
+            }
             return this.supportedExtensions;
         }
     }
