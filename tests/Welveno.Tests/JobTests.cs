@@ -264,7 +264,13 @@ namespace Welveno.Tests
 			Assert.Equal("S", resend.FaxStatusId);
 
 			waitForNode(form, "Sent");
-			select(form, waitForNode(form, "Failed"), "Refund me");
+			TreeNode failedAgain = waitForNode(form, "Failed");
+			select(form, failedAgain, "Refund me");
+			// a status node has no fax to resend, refund or preview
+			Support.Field<TreeView>(form, "faxTreeView").SelectedNode = failedAgain;
+			Assert.False(Support.Field<GroupBox>(form, "retryResendGroup").Visible);
+			Assert.False(Support.Field<Button>(form, "previewFaxButton").Enabled);
+			select(form, failedAgain, "Refund me");
 			List<string> boxes = Support.AnswerMessageBoxes(DialogResult.OK);
 			Support.Click(form, "refundButton_Click");
 			Assert.Contains("$0.45", boxes[0]);

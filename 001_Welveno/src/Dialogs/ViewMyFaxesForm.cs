@@ -487,8 +487,12 @@ namespace Welveno.Dialogs {
 
 		private void faxTreeView_AfterSelect(object sender, System.Windows.Forms.TreeViewEventArgs args) {
 			// Only fax nodes have a parent and a MyFaxInfo tag. Status nodes carry a FaxStatus and
-			// are ignored here.
-			if (faxTreeView.SelectedNode.Parent != null)
+			// clear the details, so no fax's buttons stay on for them.
+			if (faxTreeView.SelectedNode.Parent == null)
+			{
+				clearDetailedView();
+			}
+			else
 			{
 				MyFaxInfo info = (MyFaxInfo)faxTreeView.SelectedNode.Tag;
 
