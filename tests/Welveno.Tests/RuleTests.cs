@@ -145,6 +145,16 @@ namespace Welveno.Tests
 			Assert.Equal(2, list.Items.Count);
 			allowDuplicates.Checked = false;
 			Assert.Equal(1, list.Items.Count);
+
+			// only files can be dragged onto the list, and a dropped one is added
+			DragEventArgs text = new DragEventArgs(new DataObject(DataFormats.Text, "some text"), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+			Support.Call(page, "fileList_DragOver", page, text);
+			Assert.Equal(DragDropEffects.None, text.Effect);
+			DragEventArgs files = new DragEventArgs(new DataObject(DataFormats.FileDrop, new string[] { Support.TempFile("dropped.txt", "x") }), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+			Support.Call(page, "fileList_DragOver", page, files);
+			Assert.Equal(DragDropEffects.Copy, files.Effect);
+			Support.Call(page, "fileList_DragDrop", page, files);
+			Assert.Equal(2, list.Items.Count);
 		}
 
 		[Fact]

@@ -379,6 +379,7 @@ namespace Welveno.Dialogs.SendFax
 			this.Hide();
 			SelectFilesToFaxPage selectFileScreen = new SelectFilesToFaxPage();
 			selectFileScreen.ShowDialog(this);
+			selectFileScreen.Dispose();
 			this.Close();
 		}
 

@@ -266,9 +266,9 @@ namespace Welveno.Dialogs.SendFax {
 		//---------------------------------------------------------------------------
 		//---------------------------------------------------------------------------
 		private void fileList_DragOver(object sender, System.Windows.Forms.DragEventArgs e) {
-			if(e.Data != null) {
-				// Any data is accepted while dragging. File types are checked on drop by
-				// addToFileList.
+			if(e.Data != null && e.Data.GetDataPresent(DataFormats.FileDrop)) {
+				// Any files are accepted while dragging, and nothing else. File types are checked
+				// on drop by addToFileList.
 				e.Effect = DragDropEffects.Copy;
 			}
 		}
@@ -341,8 +341,9 @@ namespace Welveno.Dialogs.SendFax {
 					break;
 				}
 				System.IO.FileInfo fileInfo = new System.IO.FileInfo(fileName);
-				// Integer division gives whole KB, so 2,560,000 bytes shows as "2,500 KB".
-				string[] fileProps = { fileInfo.Name, (fileInfo.Length / 1024).ToString("#,###,### KB"), fileInfo.DirectoryName };
+				// Integer division gives whole KB, so 2,560,000 bytes shows as "2,500 KB", and 500
+				// bytes as "0 KB".
+				string[] fileProps = { fileInfo.Name, (fileInfo.Length / 1024).ToString("#,###,##0 KB"), fileInfo.DirectoryName };
 				System.Windows.Forms.ListViewItem fileRow = new ListViewItem(fileProps);
 				if(allowDuplicatesCheckBox.Checked) {
 					fileList.Items.Add(fileRow);
@@ -351,7 +352,7 @@ namespace Welveno.Dialogs.SendFax {
 					foreach(ListViewItem item in fileList.Items) {
 						// Plain case-sensitive string equality, so the same path typed with
 						// different case counts as a different file.
-						alreadyExists = fileName.Equals(item.SubItems[2].Text + System.IO.Path.DirectorySeparatorChar + item.SubItems[0].Text);
+						alreadyExists = fileName.Equals(System.IO.Path.Combine(item.SubItems[2].Text, item.SubItems[0].Text));
 						if(alreadyExists) {
 							break;
 						}
@@ -374,7 +375,7 @@ namespace Welveno.Dialogs.SendFax {
 				Hashtable temp = new Hashtable();
 				string tableKey;
 				foreach(ListViewItem item in fileList.Items) {
-					tableKey = item.SubItems[2].Text + System.IO.Path.DirectorySeparatorChar + item.SubItems[0].Text;
+					tableKey = System.IO.Path.Combine(item.SubItems[2].Text, item.SubItems[0].Text);
 					if(!temp.ContainsKey(tableKey)) {
 						temp.Add(tableKey, item);
 					} else {
@@ -388,6 +389,7 @@ namespace Welveno.Dialogs.SendFax {
 		private void supportFileTypesLinkLabel_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e) {
 			SupportedFilesForm supports = new SupportedFilesForm();
 			supports.ShowDialog(this);
+			supports.Dispose();
 		}
 		//---------------------------------------------------------------------------
 		//---------------------------------------------------------------------------
