@@ -41,6 +41,12 @@ namespace Welveno.Tests
 			reloaded.reload();
 			Assert.Equal(preferences.Username, reloaded.Username);
 			Assert.Equal("secret", reloaded.Password);
+
+			// a login with characters above 255 is kept too
+			preferences.Password = "s\u20acret";
+			preferences.save();
+			reloaded.reload();
+			Assert.Equal("s\u20acret", reloaded.Password);
 			Assert.Equal("CLIENT_NAME", reloaded.ClientName);
 			Assert.Equal("CLIENT_PASSWORD", reloaded.ClientPassword);
 			Assert.True(reloaded.UseDefaultCountry);

@@ -375,6 +375,14 @@ namespace Welveno.Preferences
 
 		private char[] convertBytesToChars(byte [] bytes)
 		{
+			try
+			{
+				return new UTF8Encoding(false, true).GetChars(bytes);
+			}
+			catch (DecoderFallbackException)
+			{
+				// stored one byte a character, as it was before any character could be stored
+			}
 			char [] chars = new char[bytes.Length];
 			for (int i = 0; i < bytes.Length; i++)
 			{
@@ -384,15 +392,12 @@ namespace Welveno.Preferences
 			return chars;
 		}
 
+		/// <summary>
+		/// UTF-8, so a character above 255 in a login can be stored too.
+		/// </summary>
 		private byte[] convertCharsToBytes(char [] chars)
 		{
-			byte[] bytes = new byte[chars.Length];
-			for(int i = 0; i < chars.Length; i++)
-			{
-				bytes[i] = Convert.ToByte(chars[i]);
-			}
-
-			return bytes;
+			return Encoding.UTF8.GetBytes(chars);
 		}
 
 		#region toString() for debugging
