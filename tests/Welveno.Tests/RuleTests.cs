@@ -96,6 +96,23 @@ namespace Welveno.Tests
 		}
 
 		[Fact]
+		public void FaxLimitsKeepFractionalFees()
+		{
+			XmlRpcStruct reply = new XmlRpcStruct();
+			reply.Add("Status", 1);
+			reply.Add("MaxPages", 50);
+			reply.Add("MaxFileSizeBytes", 1048576);
+			reply.Add("MaxSolveNixCreditRetry", 3);
+			reply.Add("DialsPerQueue", 5);
+			reply.Add("NR_ChangeFaxNumber", 0.5);
+			reply.Add("NR_EachRetry", 0.25);
+
+			FaxLimits limits = new FaxLimits(reply);
+			Assert.Equal(0.5f, Support.Field<float>(limits, "NR_ChangeFaxNumber"));
+			Assert.Equal(0.25f, Support.Field<float>(limits, "NR_EachRetry"));
+		}
+
+		[Fact]
 		public void EvbeBexJobTakesABlankFaxStatusIdAsASpace()
 		{
 			Account account = Support.NewAccount(0);

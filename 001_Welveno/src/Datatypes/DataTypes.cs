@@ -157,10 +157,10 @@ namespace Welveno.Datatypes
                 MaxFileSizeBytes = (int)data["MaxFileSizeBytes"];
                 MaxSolveNixCreditRetry = (int)data["MaxSolveNixCreditRetry"];
                 DialsPerQueue = (int)data["DialsPerQueue"];
-                // These values are unboxed as int and widened to float, so a fractional value in
-                // the reply makes the cast throw rather than being kept.
-                NR_ChangeFaxNumber = (int)data["NR_ChangeFaxNumber"];
-                NR_EachRetry = (int)data["NR_EachRetry"];
+                // Fees are read as double and narrowed to float, like the prices, so a fractional
+                // value in the reply is kept.
+                NR_ChangeFaxNumber = (float)Convert.ToDouble(data["NR_ChangeFaxNumber"]);
+                NR_EachRetry = (float)Convert.ToDouble(data["NR_EachRetry"]);
             }
             else
                 Error = (string)data["Error"];
