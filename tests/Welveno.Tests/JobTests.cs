@@ -337,6 +337,19 @@ namespace Welveno.Tests
 			Assert.Equal("Welveno", bug.Product);
 			Assert.Equal("Report title", bug.Summary);
 			Assert.Contains("Stack trace here", bug.Comment);
+
+			// a tracker that can't be reached leaves the error path that reports going on
+			System.Net.IWebProxy proxy = System.Net.WebRequest.DefaultWebProxy;
+			System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:1");
+			try
+			{
+				SubmitError.SubmitBug("Not sent", "Stack trace here");
+			}
+			finally
+			{
+				System.Net.WebRequest.DefaultWebProxy = proxy;
+			}
+			Assert.Equal(before + 1, Support.Server.Bugs.Count);
 		}
 	}
 }

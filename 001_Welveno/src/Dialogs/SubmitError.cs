@@ -93,27 +93,33 @@ namespace Welveno.Dialogs {
 			//...and the length of the content that we're sending. 
 			req.ContentLength = postBytes.Length; 
  
-			Stream reqStrm = req.GetRequestStream();
+			try {
+				Stream reqStrm = req.GetRequestStream();
  
-			//Sends the data we uploaded to the server (requires you to import System.IO) 
-			reqStrm.Write(postBytes, 0, postBytes.Length);
+				//Sends the data we uploaded to the server (requires you to import System.IO) 
+				reqStrm.Write(postBytes, 0, postBytes.Length);
  
-			//Always close the stream to prevent leaking resources.
-			reqStrm.Close();
+				//Always close the stream to prevent leaking resources.
+				reqStrm.Close();
  
-			//Now we need to get the response from the server. 
-			HttpWebResponse res = (HttpWebResponse)req.GetResponse();
-			Console.WriteLine(res.StatusDescription);
+				//Now we need to get the response from the server. 
+				HttpWebResponse res = (HttpWebResponse)req.GetResponse();
+				Console.WriteLine(res.StatusDescription);
  
-			reqStrm = res.GetResponseStream();
-			StreamReader  reader = new StreamReader (reqStrm);
+				reqStrm = res.GetResponseStream();
+				StreamReader  reader = new StreamReader (reqStrm);
         
-			reader.ReadToEnd();
+				reader.ReadToEnd();
  
-			//Clean up :) 
-			reader.Close(); 
-			reqStrm.Close(); 
-			res.Close();
+				//Clean up :) 
+				reader.Close(); 
+				reqStrm.Close(); 
+				res.Close();
+			}catch(Exception e) {
+				// A report that can't be sent is written out, as the mail senders above do, so
+				// the error path that reports goes on.
+				Console.Out.WriteLine(e);
+			}
 
 		}
 	}
