@@ -90,6 +90,7 @@ namespace Welveno.Dialogs {
 			this.supportLinkLabel.TabIndex = 4;
 			this.supportLinkLabel.TabStop = true;
 			this.supportLinkLabel.Text = "Welveno Support - http://www.faxproduct.example/support";
+			this.supportLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.supportLinkLabel_LinkClicked);
 			// 
 			// closeButton
 			// 
@@ -121,6 +122,10 @@ namespace Welveno.Dialogs {
 
 		private void linkLabel_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e) {
 			MainApplicationUI.openAddress(downloadUrl);
+		}
+
+		private void supportLinkLabel_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e) {
+			MainApplicationUI.openAddress("http://www.faxproduct.example/support");
 		}
 
 		private void closeButton_Click(object sender, System.EventArgs e) {
