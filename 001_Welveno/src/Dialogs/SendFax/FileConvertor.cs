@@ -13,8 +13,8 @@ namespace Welveno.Dialogs.SendFax
 	public class FileConvertor : System.Windows.Forms.UserControl
 	{
 		/// <summary>
-		/// Raised once per conversion, on the conversion thread rather than the UI thread, with the
-		/// outcome and a message for the user.
+		/// Raised once per conversion, on the control's thread, with the outcome and a message for
+		/// the user.
 		/// </summary>
 		public event FileConvertorEventHandler FileConvertionComplete;
 
@@ -85,7 +85,16 @@ namespace Welveno.Dialogs.SendFax
 
 			XMLRPC.EvbeBexClient solveNixNugget = new Welveno.XMLRPC.EvbeBexClient();
 
-			CookComputing.XmlRpc.XmlRpcStruct result = solveNixNugget.prepareFax(this.remoteFiles);
+			CookComputing.XmlRpc.XmlRpcStruct result = null;
+			try
+			{
+				result = solveNixNugget.prepareFax(this.remoteFiles);
+			}
+			catch (Exception)
+			{
+				// A call that throws leaves result null, a failed conversion below; the label
+				// loop still ends.
+			}
 
 			// Clearing the flag ends the label loop within one one-second tick. Join waits for it,
 			// so "Convertion complete" is shown before the event fires.
@@ -102,7 +111,7 @@ namespace Welveno.Dialogs.SendFax
 
 				if (this.FileConvertionComplete != null)
 				{
-					this.FileConvertionComplete(this, true, "File(s) successfully converted");
+					MainApplicationUI.onControlThread(this, delegate() { this.FileConvertionComplete(this, true, "File(s) successfully converted"); });
 
 				}
 			}
@@ -110,7 +119,7 @@ namespace Welveno.Dialogs.SendFax
 			{
 				if (this.FileConvertionComplete != null)
 				{
-					this.FileConvertionComplete(this, false, result != null ? (string)result["Error"] : "File conversion failed");
+					MainApplicationUI.onControlThread(this, delegate() { this.FileConvertionComplete(this, false, result != null ? (string)result["Error"] : "File conversion failed"); });
 				}
 			}
 
@@ -120,11 +129,11 @@ namespace Welveno.Dialogs.SendFax
 
 		/// <summary>
 		/// Runs in it's own thread and continuously updates the display label
-		/// with a status.
+		/// with a status, on the control's thread.
 		/// </summary>
 		private void updateProgressLabel()
 		{
-			this.statusLabel.Text = "Converting document(s) to fax format";
+			MainApplicationUI.onControlThread(this, delegate() { this.statusLabel.Text = "Converting document(s) to fax format"; });
 			string[] progressText = { ".", "...", "......", ".........", ".............", "................." };
 			
 			int index = 0;			
@@ -135,12 +144,15 @@ namespace Welveno.Dialogs.SendFax
 				{
 					index = 0;
 				}
-				this.statusLabel.Text = "Converting document " + (progressText[index++]);
-				this.Refresh();
+				MainApplicationUI.onControlThread(this, delegate()
+				{
+					this.statusLabel.Text = "Converting document " + (progressText[index++]);
+					this.Refresh();
+				});
 				
 				System.Threading.Thread.Sleep(1000);
 			}
-			this.statusLabel.Text = "Convertion complete";
+			MainApplicationUI.onControlThread(this, delegate() { this.statusLabel.Text = "Convertion complete"; });
 		}
 
 

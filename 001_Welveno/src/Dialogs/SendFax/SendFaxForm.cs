@@ -114,10 +114,10 @@ namespace Welveno.Dialogs.SendFax
 				if (this.sendButton.Text.Equals("Preview Fax"))
 				{
 					this.openPreview(instance.PreparedFaxInfo.HTTPPreparedFile);
+					this.enableButtons();
+					// Turned off after enableButtons, so the button keeps its "Send Fax" mode.
 					this.previewCheckBox.Enabled = false;
 					this.sendButton.Text = "Send Fax";
-
-					this.enableButtons();
 				}
 				else
 				{
@@ -165,10 +165,9 @@ namespace Welveno.Dialogs.SendFax
 				if (this.sendButton.Text.Equals("Preview Fax"))
 				{
 					this.openPreview(FaxData.instance().PreparedFaxInfo.HTTPPreparedFile);
+					this.enableButtons();
 					this.previewCheckBox.Enabled = false;
 					this.sendButton.Text = "Send Fax";
-
-					this.enableButtons();
 				}
 				else
 				{
@@ -215,9 +214,9 @@ namespace Welveno.Dialogs.SendFax
 		}
 
 		/// <summary>
-		/// Sends the call through XMLRPC to deliver the fax to it's destination.
+		/// Sends the call through XMLRPC to deliver the fax to it's destination. An error during
+		/// the delivery is shown, and the buttons come back so the next click tries again.
 		/// </summary>
-		/// <exception cref="System.Exception">If an error occurs during the delivery of the fax</exception>
 		private void deliverFax()
 		{
 			EvbeBexClient client = new Welveno.XMLRPC.EvbeBexClient();
@@ -242,12 +241,21 @@ namespace Welveno.Dialogs.SendFax
 			request.Add("DisableAutoCoverPage", instance.DisableCoverLetter);
 			
 
-			CookComputing.XmlRpc.XmlRpcStruct result = client.sendFaxUsingSolveNixCredit(request);
-			// Only a Status of 0 is treated as failure and thrown to the caller; any other value
-			// counts as delivered.
-			if (Convert.ToInt32(result["Status"]) == 0)
+			// Only a Status of 0 is treated as failure; any other value counts as delivered. The
+			// stage stays READY_TO_SEND, so the next click delivers again.
+			try
 			{
-				throw new Exception("An error occurred while attempting to send fax - " + result["Error"]);
+				CookComputing.XmlRpc.XmlRpcStruct result = client.sendFaxUsingSolveNixCredit(request);
+				if (Convert.ToInt32(result["Status"]) == 0)
+				{
+					throw new Exception("An error occurred while attempting to send fax - " + result["Error"]);
+				}
+			}
+			catch (Exception exception)
+			{
+				MessageBox.Show(this, exception.Message, "Fax Delivery Failed", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				this.enableButtons();
+				return;
 			}
 
 			// Raised synchronously, so the summary is in place before deliverFax returns.
