@@ -70,7 +70,8 @@ namespace SCPLib
       System.Threading.Monitor.Enter(this);
       try
       {
-        int count = this.m_aEventSinkHelpers.Count;
+        // No helper list before the first add or after the last remove: nothing to remove.
+        int count = this.m_aEventSinkHelpers == null ? 0 : this.m_aEventSinkHelpers.Count;
         for (int index = 0; index < count; ++index)
         {
           SCPLib._IMySCPEvents_SinkHelper sinkHelper =
@@ -143,7 +144,8 @@ namespace SCPLib
       System.Threading.Monitor.Enter(this);
       try
       {
-        int count = this.m_aEventSinkHelpers.Count;
+        // No helper list before the first add or after the last remove: nothing to remove.
+        int count = this.m_aEventSinkHelpers == null ? 0 : this.m_aEventSinkHelpers.Count;
         for (int index = 0; index < count; ++index)
         {
           SCPLib._IMySCPEvents_SinkHelper sinkHelper =
@@ -205,7 +207,8 @@ namespace SCPLib
       System.Threading.Monitor.Enter(this);
       try
       {
-        int count = this.m_aEventSinkHelpers.Count;
+        // No helper list before the first add or after the last remove: nothing to remove.
+        int count = this.m_aEventSinkHelpers == null ? 0 : this.m_aEventSinkHelpers.Count;
         for (int index = 0; index < count; ++index)
         {
           SCPLib._IMySCPEvents_SinkHelper sinkHelper =
@@ -267,7 +270,8 @@ namespace SCPLib
       System.Threading.Monitor.Enter(this);
       try
       {
-        int count = this.m_aEventSinkHelpers.Count;
+        // No helper list before the first add or after the last remove: nothing to remove.
+        int count = this.m_aEventSinkHelpers == null ? 0 : this.m_aEventSinkHelpers.Count;
         for (int index = 0; index < count; ++index)
         {
           SCPLib._IMySCPEvents_SinkHelper sinkHelper =
@@ -329,7 +333,8 @@ namespace SCPLib
       System.Threading.Monitor.Enter(this);
       try
       {
-        int count = this.m_aEventSinkHelpers.Count;
+        // No helper list before the first add or after the last remove: nothing to remove.
+        int count = this.m_aEventSinkHelpers == null ? 0 : this.m_aEventSinkHelpers.Count;
         for (int index = 0; index < count; ++index)
         {
           SCPLib._IMySCPEvents_SinkHelper sinkHelper =
@@ -391,7 +396,8 @@ namespace SCPLib
       System.Threading.Monitor.Enter(this);
       try
       {
-        int count = this.m_aEventSinkHelpers.Count;
+        // No helper list before the first add or after the last remove: nothing to remove.
+        int count = this.m_aEventSinkHelpers == null ? 0 : this.m_aEventSinkHelpers.Count;
         for (int index = 0; index < count; ++index)
         {
           SCPLib._IMySCPEvents_SinkHelper sinkHelper =
@@ -453,7 +459,8 @@ namespace SCPLib
       System.Threading.Monitor.Enter(this);
       try
       {
-        int count = this.m_aEventSinkHelpers.Count;
+        // No helper list before the first add or after the last remove: nothing to remove.
+        int count = this.m_aEventSinkHelpers == null ? 0 : this.m_aEventSinkHelpers.Count;
         for (int index = 0; index < count; ++index)
         {
           SCPLib._IMySCPEvents_SinkHelper sinkHelper =
@@ -493,10 +500,41 @@ namespace SCPLib
 
     public void Dispose()
     {
-      // Runs the cleanup in Finalize, then suppresses finalization so the garbage collector does
-      // not run it a second time.
-      this.Finalize();
+      // Runs the finalizer's cleanup now, then suppresses finalization so the garbage collector
+      // does not run it a second time.
+      this.Cleanup();
       System.GC.SuppressFinalize(this);
+    }
+
+    ~_IMySCPEvents_EventProvider()
+    {
+      this.Cleanup();
+    }
+
+    /// <summary>
+    /// Cuts every helper's subscription and releases the connection point, as the last remove
+    /// does. Errors are ignored, since the component may already be gone when the finalizer runs.
+    /// </summary>
+    private void Cleanup()
+    {
+      System.Threading.Monitor.Enter(this);
+      try
+      {
+        if (this.m_ConnectionPoint == null)
+          return;
+        foreach (SCPLib._IMySCPEvents_SinkHelper sinkHelper in this.m_aEventSinkHelpers)
+          this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
+        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+        this.m_ConnectionPoint = (System.Runtime.InteropServices.UCOMIConnectionPoint)null;
+        this.m_aEventSinkHelpers = (System.Collections.ArrayList)null;
+      }
+      catch (System.Exception)
+      {
+      }
+      finally
+      {
+        System.Threading.Monitor.Exit(this);
+      }
     }
   }
 }
