@@ -5,6 +5,7 @@ using CookComputing.XmlRpc;
 using FaxService;
 using Microsoft.Win32;
 using Welveno.Datatypes;
+using Welveno.Dialogs;
 using Welveno.Dialogs.CreateNewAccount;
 using Welveno.Dialogs.SendFax;
 using Welveno.Preferences;
@@ -287,6 +288,56 @@ namespace Welveno.Tests
 			}
 			Assert.Equal(jobs, Support.Server.Jobs.Count);
 			Assert.Equal(1.0, account.Balance);
+		}
+
+		[Fact]
+		public void SendShowsWhyTheServiceCouldNotBeReached()
+		{
+			Support.NewAccount(1);
+			int jobs = Support.Server.Jobs.Count;
+			JobTests.faxTo("2071234567", Support.Pdf("unreached.pdf", 1));
+			FaxUploadAndSendForm form = new FaxUploadAndSendForm();
+			Button send = Support.Field<Button>(form, "sendButton");
+
+			// the upload goes to the same host, but nothing serves https there
+			UserPreferences preferences = UserPreferences.instance();
+			string hostName = preferences.HostName;
+			preferences.HostName = "https://localhost";
+			try
+			{
+				List<string> boxes = Support.AnswerMessageBoxes(DialogResult.OK);
+				Support.Click(form, "sendButton_Click");
+				Support.WaitUntil(delegate() { return send.Enabled; });
+				Assert.Contains("refused", boxes[0]);
+			}
+			finally
+			{
+				preferences.HostName = hostName;
+			}
+			Assert.True(Support.Field<Button>(form, "cancelButton").Enabled);
+			Assert.Equal(jobs, Support.Server.Jobs.Count);
+		}
+
+		[Fact]
+		public void ViewMyFaxesShowsWhyTheFaxesCouldNotBeLoaded()
+		{
+			Support.NewAccount(0);
+			UserPreferences preferences = UserPreferences.instance();
+			string hostName = preferences.HostName;
+			preferences.HostName = "http://localhost:1";
+			try
+			{
+				List<string> boxes = Support.AnswerMessageBoxes(DialogResult.OK);
+				ViewMyFaxesForm form = new ViewMyFaxesForm();
+				form.Show();
+				Support.WaitUntil(delegate() { return Support.Field<Button>(form, "refreshAllButton").Enabled; });
+				Assert.Contains("refused", boxes[0]);
+				form.Close();
+			}
+			finally
+			{
+				preferences.HostName = hostName;
+			}
 		}
 
 		[Fact]

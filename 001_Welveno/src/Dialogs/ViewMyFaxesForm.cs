@@ -480,7 +480,23 @@ namespace Welveno.Dialogs {
 			faxTreeView.Nodes.Clear();
 			clearDetailedView();
 
-			Thread oThread = new Thread(new ThreadStart(this.LoadTreeNodes));
+			Thread oThread = new Thread(delegate()
+			{
+				try
+				{
+					LoadTreeNodes();
+				}
+				catch (Exception e)
+				{
+					// A call that throws, as when the service can't be reached, is shown and Refresh
+					// comes back, instead of the exception ending the program.
+					MainApplicationUI.onControlThread(this, delegate()
+					{
+						MessageBox.Show(this, e.Message, "Fax Info Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+						loadFinished();
+					});
+				}
+			});
 			oThread.Name = "Load Fax Info Thread";
 			oThread.Start();
 		}

@@ -267,14 +267,7 @@ namespace Welveno.Dialogs.SendFax
 			// controls come back so the user can try again.
 			if(remoteFiles == null || !prepareFax(remoteFiles))
 			{
-				MainApplicationUI.onControlThread(this, delegate()
-				{
-					showFaxSummary();
-					previewFaxCheckbox.Enabled = true;
-					sendButton.Enabled = true;
-					cancelButton.Enabled = true;
-					backButton.Enabled = true;
-				});
+				MainApplicationUI.onControlThread(this, new MethodInvoker(enableSending));
 				return;
 			}
 			showCost();
@@ -295,6 +288,40 @@ namespace Welveno.Dialogs.SendFax
 			else
 			{
 				deliverFax();
+			}
+		}
+
+		/// <summary>
+		/// Brings the summary and the controls back after a failed step, so the user can try
+		/// again, go back or cancel.
+		/// </summary>
+		private void enableSending()
+		{
+			showFaxSummary();
+			previewFaxCheckbox.Enabled = true;
+			sendButton.Enabled = true;
+			cancelButton.Enabled = true;
+			backButton.Enabled = true;
+		}
+
+		/// <summary>
+		/// Runs the send thread's work; a call to the service that throws, as when it can't be
+		/// reached, is shown and the controls come back, instead of the exception ending the
+		/// program.
+		/// </summary>
+		private void runOnSendThread(MethodInvoker work)
+		{
+			try
+			{
+				work();
+			}
+			catch (Exception e)
+			{
+				MainApplicationUI.onControlThread(this, delegate()
+				{
+					MessageBox.Show(this, e.Message, "Error Sending Fax", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					enableSending();
+				});
 			}
 		}
 
@@ -528,7 +555,7 @@ namespace Welveno.Dialogs.SendFax
 			{
 				// Disabled here, before the thread starts, so a second click can't start another.
 				sendButton.Enabled = false;
-				System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ThreadStart(this.deliverFax));
+				System.Threading.Thread thread = new System.Threading.Thread(delegate() { runOnSendThread(new MethodInvoker(this.deliverFax)); });
 				thread.Name = "Fax Delivery Thread";
 				thread.Start();
 			}
@@ -539,7 +566,7 @@ namespace Welveno.Dialogs.SendFax
 			else
 			{
 				sendButton.Enabled = false;
-				System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ThreadStart(this.uploadAndSendFax));
+				System.Threading.Thread thread = new System.Threading.Thread(delegate() { runOnSendThread(new MethodInvoker(this.uploadAndSendFax)); });
 				thread.Name = "Fax Sending Thread";
 				thread.Start();
 			}
