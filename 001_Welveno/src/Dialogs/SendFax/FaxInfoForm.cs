@@ -412,6 +412,7 @@ namespace Welveno.Dialogs.SendFax
 			this.Hide();
 			FaxUploadAndSendForm sendFaxScreen = new FaxUploadAndSendForm();
 			sendFaxScreen.ShowDialog(this);
+			sendFaxScreen.Dispose();
 			this.Close();
 		}
 
