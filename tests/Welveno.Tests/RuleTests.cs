@@ -258,7 +258,7 @@ namespace Welveno.Tests
 		}
 
 		[Fact]
-		public void SendStopsWhenTheUploadOrTheConversionFails()
+		public void SendStopsWhenTheUploadTheConversionOrTheServiceFails()
 		{
 			Account account = Support.NewAccount(1);
 			int jobs = Support.Server.Jobs.Count;
@@ -286,26 +286,16 @@ namespace Welveno.Tests
 			{
 				preferences.ClientPassword = clientPassword;
 			}
-			Assert.Equal(jobs, Support.Server.Jobs.Count);
-			Assert.Equal(1.0, account.Balance);
-		}
 
-		[Fact]
-		public void SendShowsWhyTheServiceCouldNotBeReached()
-		{
-			Support.NewAccount(1);
-			int jobs = Support.Server.Jobs.Count;
-			JobTests.faxTo("2071234567", Support.Pdf("unreached.pdf", 1));
-			FaxUploadAndSendForm form = new FaxUploadAndSendForm();
+			// the send thread uploads to the same host, where nothing serves https: the error, and
+			// the controls come back
+			form = new FaxUploadAndSendForm();
 			Button send = Support.Field<Button>(form, "sendButton");
-
-			// the upload goes to the same host, but nothing serves https there
-			UserPreferences preferences = UserPreferences.instance();
 			string hostName = preferences.HostName;
 			preferences.HostName = "https://localhost";
 			try
 			{
-				List<string> boxes = Support.AnswerMessageBoxes(DialogResult.OK);
+				boxes = Support.AnswerMessageBoxes(DialogResult.OK);
 				Support.Click(form, "sendButton_Click");
 				Support.WaitUntil(delegate() { return send.Enabled; });
 				Assert.Contains("refused", boxes[0]);
@@ -316,6 +306,7 @@ namespace Welveno.Tests
 			}
 			Assert.True(Support.Field<Button>(form, "cancelButton").Enabled);
 			Assert.Equal(jobs, Support.Server.Jobs.Count);
+			Assert.Equal(1.0, account.Balance);
 		}
 
 		[Fact]
