@@ -415,12 +415,8 @@ namespace Welveno.Dialogs.SendFax
 			{
 				MainApplicationUI.onControlThread(this, delegate()
 				{
-					showFaxSummary();
-					previewFaxCheckbox.Enabled = true;
+					enableSending();
 					sendButton.Text = "Send";
-					sendButton.Enabled = true;
-					cancelButton.Enabled = true;
-					backButton.Enabled = true;
 					uploadImage.Visible = true;
 					sendImage.Visible = false;
 				});
