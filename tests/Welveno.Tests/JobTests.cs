@@ -52,17 +52,8 @@ namespace Welveno.Tests
 			Assert.Equal(lastCheck, preferences.LastUpdateCheck);
 
 			// a service that can't be reached skips the check, which stays due
-			string hostName = preferences.HostName;
-			preferences.HostName = "http://localhost:1";
 			forgetLastUpdateCheck();
-			try
-			{
-				Support.Call(main, "checkForUpdates");
-			}
-			finally
-			{
-				preferences.HostName = hostName;
-			}
+			Support.WithHostName("http://localhost:1", delegate() { Support.Call(main, "checkForUpdates"); });
 			Assert.Equal(DateTime.MinValue, preferences.LastUpdateCheck);
 		}
 

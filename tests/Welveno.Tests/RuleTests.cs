@@ -133,14 +133,14 @@ namespace Welveno.Tests
 		public void FaxDataListsThatFailedToDownloadAreDownloadedByTheirReader()
 		{
 			Support.NewAccount(0);
-			UserPreferences preferences = UserPreferences.instance();
-			string hostName = preferences.HostName;
-			preferences.HostName = "http://localhost:1";
-			typeof(FaxData).GetField("theInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-			FaxData faxData = FaxData.instance();
-			Support.Field<System.Threading.Thread>(faxData, "countryCodeDownloadThread").Join();
-			Support.Field<System.Threading.Thread>(faxData, "supportedExtensionsDownloadThread").Join();
-			preferences.HostName = hostName;
+			FaxData faxData = null;
+			Support.WithHostName("http://localhost:1", delegate()
+			{
+				typeof(FaxData).GetField("theInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+				faxData = FaxData.instance();
+				Support.Field<System.Threading.Thread>(faxData, "countryCodeDownloadThread").Join();
+				Support.Field<System.Threading.Thread>(faxData, "supportedExtensionsDownloadThread").Join();
+			});
 
 			Assert.Equal("United Kingdom", faxData.SupportedCountries[1].Country);
 			Assert.True(faxData.isExtensionSupported("pdf"));
@@ -212,18 +212,8 @@ namespace Welveno.Tests
 			Support.Call(new SetupNewAccountForm(), "termsAndConditionsLink_LinkClicked", null, null);
 			Assert.StartsWith("SolveNix Nice Terms and Conditions", terms);
 
-			UserPreferences preferences = UserPreferences.instance();
-			string hostName = preferences.HostName;
-			preferences.HostName = "http://localhost:1";
-			SetupNewAccountForm unreachable;
-			try
-			{
-				unreachable = new SetupNewAccountForm();
-			}
-			finally
-			{
-				preferences.HostName = hostName;
-			}
+			SetupNewAccountForm unreachable = null;
+			Support.WithHostName("http://localhost:1", delegate() { unreachable = new SetupNewAccountForm(); });
 			List<string> boxes = Support.AnswerMessageBoxes(DialogResult.OK);
 			Support.Call(unreachable, "termsAndConditionsLink_LinkClicked", null, null);
 			Assert.StartsWith("Unable to load terms and conditions", boxes[0]);
@@ -291,19 +281,13 @@ namespace Welveno.Tests
 			// the controls come back
 			form = new FaxUploadAndSendForm();
 			Button send = Support.Field<Button>(form, "sendButton");
-			string hostName = preferences.HostName;
-			preferences.HostName = "https://localhost";
-			try
+			boxes = Support.AnswerMessageBoxes(DialogResult.OK);
+			Support.WithHostName("https://localhost", delegate()
 			{
-				boxes = Support.AnswerMessageBoxes(DialogResult.OK);
 				Support.Click(form, "sendButton_Click");
 				Support.WaitUntil(delegate() { return send.Enabled; });
-				Assert.Contains("refused", boxes[0]);
-			}
-			finally
-			{
-				preferences.HostName = hostName;
-			}
+			});
+			Assert.Contains("refused", boxes[0]);
 			Assert.True(Support.Field<Button>(form, "cancelButton").Enabled);
 			Assert.Equal(jobs, Support.Server.Jobs.Count);
 			Assert.Equal(1.0, account.Balance);
@@ -313,22 +297,15 @@ namespace Welveno.Tests
 		public void ViewMyFaxesShowsWhyTheFaxesCouldNotBeLoaded()
 		{
 			Support.NewAccount(0);
-			UserPreferences preferences = UserPreferences.instance();
-			string hostName = preferences.HostName;
-			preferences.HostName = "http://localhost:1";
-			try
+			List<string> boxes = Support.AnswerMessageBoxes(DialogResult.OK);
+			Support.WithHostName("http://localhost:1", delegate()
 			{
-				List<string> boxes = Support.AnswerMessageBoxes(DialogResult.OK);
 				ViewMyFaxesForm form = new ViewMyFaxesForm();
 				form.Show();
 				Support.WaitUntil(delegate() { return Support.Field<Button>(form, "refreshAllButton").Enabled; });
-				Assert.Contains("refused", boxes[0]);
 				form.Close();
-			}
-			finally
-			{
-				preferences.HostName = hostName;
-			}
+			});
+			Assert.Contains("refused", boxes[0]);
 		}
 
 		[Fact]

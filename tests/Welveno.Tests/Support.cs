@@ -82,6 +82,25 @@ namespace Welveno.Tests
 			return account;
 		}
 
+		/// <summary>
+		/// Runs act with the hostname setting pointed elsewhere (where the service can't be
+		/// reached), then points it back.
+		/// </summary>
+		public static void WithHostName(string hostName, Action act)
+		{
+			UserPreferences preferences = UserPreferences.instance();
+			string saved = preferences.HostName;
+			preferences.HostName = hostName;
+			try
+			{
+				act();
+			}
+			finally
+			{
+				preferences.HostName = saved;
+			}
+		}
+
 		public static string TempFile(string name, string contents)
 		{
 			string path = Path.Combine(Path.GetTempPath(), name);
