@@ -14,7 +14,7 @@ namespace Welveno.Dialogs {
 			MailMessage msg = new MailMessage();
 			msg.BodyFormat = MailFormat.Text;
 
-			msg.Fields["http://schemas.microsoft.com/cdo/configuration/smtsperver"] = "mail.faxproduct.example";
+			msg.Fields["http://schemas.microsoft.com/cdo/configuration/smtpserver"] = "mail.faxproduct.example";
 			msg.Fields["http://schemas.microsoft.com/cdo/configuration/smtpserverport"] = 25;
 			msg.Fields["http://schemas.microsoft.com/cdo/configuration/sendusing"] = 2;
 			msg.Fields["http://schemas.microsoft.com/cdo/configuration/smtpauthenticate"] = 1;
@@ -41,7 +41,7 @@ namespace Welveno.Dialogs {
 			MailMessage msg = new MailMessage();
 			msg.BodyFormat = MailFormat.Text;
 
-			msg.Fields["http://schemas.microsoft.com/cdo/configuration/smtsperver"] = "mail.faxproduct.example";
+			msg.Fields["http://schemas.microsoft.com/cdo/configuration/smtpserver"] = "mail.faxproduct.example";
 			msg.Fields["http://schemas.microsoft.com/cdo/configuration/smtpserverport"] = 25;
 			msg.Fields["http://schemas.microsoft.com/cdo/configuration/sendusing"] = 2;
 			msg.Fields["http://schemas.microsoft.com/cdo/configuration/smtpauthenticate"] = 1;
