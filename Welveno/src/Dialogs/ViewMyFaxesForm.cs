@@ -388,15 +388,15 @@ namespace Welveno.Dialogs {
 			UserPreferences pref = UserPreferences.instance();
 			
 			//Get All FaxStatusCodes Nodes first then add MyFaxes to the appropriate Status Node
-			XmlRpcStruct[] t = xmlrpcClient.getFaxStatusCodes();
-			Hashtable h = new Hashtable();
-			foreach (XmlRpcStruct s in t) {
+			XmlRpcStruct[] statusCodes = xmlrpcClient.getFaxStatusCodes();
+			Hashtable descriptions = new Hashtable();
+			foreach (XmlRpcStruct s in statusCodes) {
 				FaxStatus f = new FaxStatus(s);
 				
 				// Status codes that share a description get a single node. This keeps top-level
 				// descriptions unique, so each fax matches at most one status node.
-				if (!h.ContainsKey(f.Description)) {
-					h.Add(f.Description,f);
+				if (!descriptions.ContainsKey(f.Description)) {
+					descriptions.Add(f.Description,f);
 					TreeNode node = new TreeNode(f.Description);
 					node.Tag = f;
 
@@ -533,13 +533,13 @@ namespace Welveno.Dialogs {
 		private void checkIfPreviewAvailable() {
 			MyFaxInfo info = (MyFaxInfo) faxTreeView.SelectedNode.Tag;
 			UserPreferences pref = UserPreferences.instance();
-			XmlRpcStruct t = client.getEvbeBexJob(pref.Username,pref.Password,info.JobId);
-			if (Convert.ToInt32(t["Status"])==1)
+			XmlRpcStruct reply = client.getEvbeBexJob(pref.Username,pref.Password,info.JobId);
+			if (Convert.ToInt32(reply["Status"])==1)
 			{
-				EvbeBexJob job = new EvbeBexJob(t);
+				EvbeBexJob job = new EvbeBexJob(reply);
 				previewFaxButton.Enabled = (job.HTTPFile.Length > 0);
 			}
-			else MessageBox.Show(this, (string)t["Error"],"Fax Info Error",MessageBoxButtons.OK,MessageBoxIcon.Error);
+			else MessageBox.Show(this, (string)reply["Error"],"Fax Info Error",MessageBoxButtons.OK,MessageBoxIcon.Error);
 		}
 
 		/// <summary>

@@ -145,8 +145,8 @@ namespace Welveno.Preferences {
 				string newPass = newPassTextbox.Text.Trim();
 				string confirmPass = confirmPassTextbox.Text.Trim();
 
-				EvbeBexClient fic = new EvbeBexClient();
-				XmlRpcStruct result = fic.changeUserPassword(up.Username, oldPass, newPass, confirmPass);
+				EvbeBexClient client = new EvbeBexClient();
+				XmlRpcStruct result = client.changeUserPassword(up.Username, oldPass, newPass, confirmPass);
 
 				if(Convert.ToInt32(result["Status"]) == 1) {
 					up.Password = newPass;

@@ -775,11 +775,11 @@ namespace Welveno.Preferences
 			string phone = this.phoneBox.Text.Trim();
 			string fax = this.faxBox.Text.Trim();
 			string email = this.emailBox.Text.Trim();
-			bool autoCoverSheet = this.disableCoverLetterCheckbox.Checked;
+			bool disableAutoCoverPage = this.disableCoverLetterCheckbox.Checked;
 
 			// The server receives trimmed account fields. The "disable cover page" checkbox value
 			// goes in as the cover-sheet flag.
-			XmlRpcStruct updatedAccount = client.updateUserInfo( username, password, name, business, email, phone, fax, autoCoverSheet);
+			XmlRpcStruct updatedAccount = client.updateUserInfo( username, password, name, business, email, phone, fax, disableAutoCoverPage);
 
 			// Status 0 means the server refused the update, and "Error" holds the message. Apply
 			// then stays enabled.

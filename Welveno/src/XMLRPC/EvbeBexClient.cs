@@ -170,13 +170,13 @@ namespace Welveno.XMLRPC
 		}
 
 		public XmlRpcStruct changeUserPassword(String username,String pass,
-			String oldPass, String confirmOldPass)
+			String newPass, String confirmNewPass)
 		{
 			XmlRpcStruct arg = new XmlRpcStruct();
 			arg.Add("Username",username);
 			arg.Add("Password", pass);
-			arg.Add("NewPassword", oldPass);
-			arg.Add("ConfirmPassword",confirmOldPass);
+			arg.Add("NewPassword", newPass);
+			arg.Add("ConfirmPassword",confirmNewPass);
 			return rpcClient.changeUserPassword(arg);
 		}
 

@@ -83,12 +83,12 @@ namespace Welveno.Dialogs.SendFax
 			progressThread.Name = "Convertion Status Update Thread";
 			progressThread.Start();
 
-			XMLRPC.EvbeBexClient solveNixNugget = new Welveno.XMLRPC.EvbeBexClient();
+			XMLRPC.EvbeBexClient client = new Welveno.XMLRPC.EvbeBexClient();
 
 			CookComputing.XmlRpc.XmlRpcStruct result = null;
 			try
 			{
-				result = solveNixNugget.prepareFax(this.remoteFiles);
+				result = client.prepareFax(this.remoteFiles);
 			}
 			catch (Exception)
 			{

@@ -311,8 +311,8 @@ namespace Welveno.Dialogs.SendFax {
 				filterExtensions[i] = "*." + filterExtensions[i];
 			}
 			string humanExtensions = String.Join(", ", filterExtensions);
-			string ugExtensions = String.Join(";", filterExtensions);
-			selectFileToFaxFileDialog.Filter = "SolveNix Nice Supported Formats (" + humanExtensions + ") |" + ugExtensions + "|All Files (*.*)|*.*" ;
+			string filterPatterns = String.Join(";", filterExtensions);
+			selectFileToFaxFileDialog.Filter = "SolveNix Nice Supported Formats (" + humanExtensions + ") |" + filterPatterns + "|All Files (*.*)|*.*" ;
 			// Files are added in the FileOk handler, not after this returns.
 			selectFileToFaxFileDialog.ShowDialog();
 		}
