@@ -26,7 +26,7 @@ namespace Welveno.Datatypes
         {
             // Convert.ToInt32 accepts an int, a numeric string or a bool, so "1" and true both
             // count as success; a value that cannot convert throws.
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             if (Status)
             {
                 // A direct (int) cast only unboxes a boxed int, so a string or double in the reply
@@ -53,7 +53,7 @@ namespace Welveno.Datatypes
 
         public StatusCode(XmlRpcStruct data)
         {
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             if (Status)
             {
                 StatusId = (int)data["StatusId"];
@@ -76,7 +76,7 @@ namespace Welveno.Datatypes
 
         public FaxStatus(XmlRpcStruct data)
         {
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             if (Status)
             {
                 // Convert.ToChar turns an integer into the character with that code, and a string
@@ -100,7 +100,7 @@ namespace Welveno.Datatypes
 
         public TermsAndConditions(XmlRpcStruct data)
         {
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             if (Status)
                 TandC = (string)data["TandC"];
             else 
@@ -120,7 +120,7 @@ namespace Welveno.Datatypes
 
         public AppVersionInfo(XmlRpcStruct data)
         {
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             if (Status)
             {
                 HTTPDownload = (string)data["HTTPDownload"];
@@ -147,7 +147,7 @@ namespace Welveno.Datatypes
 
         public FaxLimits(XmlRpcStruct data)
         {
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             if (Status)
             {
                 MaxPages = (int)data["MaxPages"];
@@ -181,7 +181,7 @@ namespace Welveno.Datatypes
 
         public CalculatedFaxCost(XmlRpcStruct data)
         {
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             if (Status)
             {
                 HTTPPreparedFile = (string)data["HTTPPreparedFile"];
@@ -210,7 +210,7 @@ namespace Welveno.Datatypes
 
         public PricingInfo(XmlRpcStruct data)
         {
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             if (Status)
             {
                 // The reply keys begin with a digit, which is why the field names differ from the
@@ -241,7 +241,7 @@ namespace Welveno.Datatypes
 
         public UserInfo(XmlRpcStruct data)
         {
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             if (Status)
             {
                 Name = (string)data["Name"];
@@ -251,7 +251,7 @@ namespace Welveno.Datatypes
                 PrimaryFax = (string)data["PrimaryFax"];
                 // Any value other than exactly 1, including 2 or -1, leaves the cover page
                 // enabled.
-                DisableAutoCoverPage = Convert.ToInt32(data["DisableAutoCoverPage"]) == 1 ? true : false;
+                DisableAutoCoverPage = Convert.ToInt32(data["DisableAutoCoverPage"]) == 1;
             }
             else
                 Error = (string)data["Error"];
@@ -269,7 +269,7 @@ namespace Welveno.Datatypes
 
         public SolveNixCreditBalance(XmlRpcStruct data)
         {
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             if (Status)
                 USDBalance = (float)Convert.ToDouble(data["USDBalance"]);
             else
@@ -310,7 +310,7 @@ namespace Welveno.Datatypes
 
         public PreparedFaxInfo(XmlRpcStruct data)
         {
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             if (Status)
             {
                 HTTPPreparedFile = (string)data["HTTPPreparedFile"];
@@ -332,7 +332,7 @@ namespace Welveno.Datatypes
 
         public SendFaxResult(XmlRpcStruct data)
         {
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             // Goes through Convert, so a job id sent as a numeric string is also accepted.
             if (Status)
                 EvbeBexJobId = Convert.ToInt32(data["EvbeBexJobId"]);
@@ -361,7 +361,7 @@ namespace Welveno.Datatypes
 
         public MyFaxInfo(XmlRpcStruct data)
         {
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             if (Status)
             {
                 // The reply key is EvbeBexJobId but it is stored as JobId; MyFaxInfo and
@@ -375,8 +375,8 @@ namespace Welveno.Datatypes
                 FaxStatusId = Convert.ToChar(data["FaxStatusId"]);
                 Description = (string)data["FaxStatusDescription"];
                 // Both flags count as allowed only when the reply sends exactly 1.
-                RefundAllowed = Convert.ToInt32(data["RefundFaxAllowed"]) == 1 ? true : false;
-                RequeueAllowed = Convert.ToInt32(data["RequeueFaxAllowed"]) == 1 ? true : false;
+                RefundAllowed = Convert.ToInt32(data["RefundFaxAllowed"]) == 1;
+                RequeueAllowed = Convert.ToInt32(data["RequeueFaxAllowed"]) == 1;
             }
             else
                 Error = (string)data["Error"];
@@ -416,7 +416,7 @@ namespace Welveno.Datatypes
 
         public EvbeBexJob(XmlRpcStruct data)
         {
-            Status = Convert.ToInt32(data["Status"]) == 1 ? true : false;
+            Status = Convert.ToInt32(data["Status"]) == 1;
             if (Status)
             {
                 // JobId is never set by this constructor and stays 0, even on success.
@@ -432,7 +432,7 @@ namespace Welveno.Datatypes
                 CoverPageComments = (string)data["CoverPageComments"];
                 // Unlike the other flags, this unboxes directly to int, so the reply must carry an
                 // XML-RPC integer here; Convert.ToInt32 would also accept a string such as "1".
-                ReceiverNotified = (int)data["Notified"] == 1 ? true : false;
+                ReceiverNotified = (int)data["Notified"] == 1;
                 HTTPFile = (string)data["HTTPFile"];
                 USDPricePaid = (float)Convert.ToDouble(data["USDPricePaid"]);
                 PagesUploaded = (int)data["PagesUploaded"];

@@ -413,7 +413,7 @@ namespace Welveno.Dialogs {
 
 			XmlRpcStruct[] result = xmlrpcClient.getMySentFaxes(pref.Username,pref.Password);
 			//If result length =1, status=1 and doesn't contain Date no faxes exist
-			if (!(result.Length == 1 && Convert.ToInt32(result[0]["Status"]) == 1 && !((Hashtable) result[0]).ContainsKey("Date")))
+			if (!(result.Length == 1 && Convert.ToInt32(result[0]["Status"]) == 1 && !result[0].ContainsKey("Date")))
 			{
 				// Snapshot of the status nodes, taken after all of them are added. The tree is
 				// sorted, so their order follows the node text rather than the order the service

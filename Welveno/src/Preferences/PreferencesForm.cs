@@ -163,7 +163,7 @@ namespace Welveno.Preferences
 					}
 				}
 
-				supportedCountries = (SupportedCountry[])Array.CreateInstance(typeof(SupportedCountry), list.Count);
+				supportedCountries = new SupportedCountry[list.Count];
 				list.CopyTo(0, supportedCountries, 0, supportedCountries.Length);
 			}
 
@@ -190,7 +190,7 @@ namespace Welveno.Preferences
 				
 				// The array has one slot per server entry. Slots for entries whose Status is not 1
 				// stay null, and the combo lists only the active ones.
-				creditAmounts = (SolveNixCreditAmount[])Array.CreateInstance(typeof(SolveNixCreditAmount), amountArray.Length);
+				creditAmounts = new SolveNixCreditAmount[amountArray.Length];
 
 				for (int i=0; i < amountArray.Length; ++i)
 				{

@@ -194,11 +194,8 @@ namespace Welveno.Preferences
 		private byte[] encrypt(byte[] data)
 		{
 			Encryptor encryptor = new Encryptor(Encryption.EncryptionAlgorithm.Rc2);
-			byte[] keyBytes = null;
-			byte[] initVec = null;
-
-			keyBytes = System.Text.Encoding.ASCII.GetBytes(KEY);
-			initVec = System.Text.Encoding.ASCII.GetBytes("init vec");
+			byte[] keyBytes = System.Text.Encoding.ASCII.GetBytes(KEY);
+			byte[] initVec = System.Text.Encoding.ASCII.GetBytes("init vec");
 			
 			encryptor.IV = initVec;
 			return encryptor.Encrypt(data,keyBytes);

@@ -530,7 +530,7 @@ namespace Welveno.Dialogs.AddFaxCredit
 				}
 				else
 				{
-					creditAmounts[i] = new SolveNixCreditAmount((XmlRpcStruct)amounts[i]);
+					creditAmounts[i] = new SolveNixCreditAmount(amounts[i]);
 					// USDAmount is a float. The small nudge keeps a value stored just under a half
 					// cent from rounding down when shown to two places. For example, 4.995f is
 					// held as 4.99499988 and would show $4.99; with the nudge it shows $5.00.

@@ -343,8 +343,8 @@ namespace Welveno.Dialogs.SendFax
 			UserPreferences userPrefs = UserPreferences.instance();
 			FaxData faxData = FaxData.instance();
 			
-			float balance = (float)Convert.ToDouble(new SolveNixCreditBalance(faxClient.getSolveNixCreditBalance(userPrefs.Username,
-				userPrefs.Password)).USDBalance);
+			float balance = new SolveNixCreditBalance(faxClient.getSolveNixCreditBalance(userPrefs.Username,
+				userPrefs.Password)).USDBalance;
 			float faxCost = faxData.CalculatedCost.USDPrice;
 			
 			if(balance < faxCost)
@@ -366,8 +366,8 @@ namespace Welveno.Dialogs.SendFax
 			
 			// The balance is read again because the top-up dialog may have added credit. Without
 			// this, the first, low figure would still block the send.
-			balance = (float)Convert.ToDouble(new SolveNixCreditBalance(faxClient.getSolveNixCreditBalance(userPrefs.Username,
-				userPrefs.Password)).USDBalance);
+			balance = new SolveNixCreditBalance(faxClient.getSolveNixCreditBalance(userPrefs.Username,
+				userPrefs.Password)).USDBalance;
 			if(balance < faxCost)
 			{
 				String msg = "You have insufficient credit to send this fax. Please add credit\r\nto your SolveNix Credit account";
