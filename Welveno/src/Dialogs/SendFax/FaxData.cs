@@ -48,7 +48,7 @@ namespace Welveno.Dialogs.SendFax {
         private FaxData() {
             UserPreferences preferences = UserPreferences.instance();
 
-            this.fileList = fileList != null ? fileList : new String[0];
+            this.fileList = new String[0];
             this.allowDuplicates = false;
             // This is an index into SupportedCountries, which lists only countries with Status 1,
             // not into the service's full list.
