@@ -238,10 +238,7 @@ namespace Welveno.Dialogs.SendFax {
 			ArrayList files = new ArrayList();
 			string fullFilePath;
 			foreach(ListViewItem item in fileList.Items) {
-				// Rebuilds the full path from the Path column (2) and the name column (0), so the
-				// column order must stay fixed. For example, "C:\Docs" + '\' + "a.pdf".
-				// addToFileList and allowDuplicatesCheckBox_CheckedChanged build the same key.
-				fullFilePath = item.SubItems[2].Text + System.IO.Path.DirectorySeparatorChar + item.SubItems[0].Text;
+				fullFilePath = fullPath(item);
 				files.Add(fullFilePath);
 			}
 			string[] fileNames = new String[files.Count];
@@ -250,6 +247,14 @@ namespace Welveno.Dialogs.SendFax {
 			FaxData.instance().FileList = fileNames;
 			FaxData.instance().AllowDuplicates = allowDuplicatesCheckBox.Checked;
 
+		}
+		//---------------------------------------------------------------------------
+		//---------------------------------------------------------------------------
+		private static string fullPath(ListViewItem item) {
+			// Rebuilds the full path from the Path column (2) and the name column (0), so the
+			// column order must stay fixed. For example, "C:\Docs" and "a.pdf" give "C:\Docs\a.pdf".
+			// The list, the duplicates rule and FaxData all use this one key.
+			return System.IO.Path.Combine(item.SubItems[2].Text, item.SubItems[0].Text);
 		}
 		//---------------------------------------------------------------------------
 		//---------------------------------------------------------------------------
@@ -352,7 +357,7 @@ namespace Welveno.Dialogs.SendFax {
 					foreach(ListViewItem item in fileList.Items) {
 						// Plain case-sensitive string equality, so the same path typed with
 						// different case counts as a different file.
-						alreadyExists = fileName.Equals(System.IO.Path.Combine(item.SubItems[2].Text, item.SubItems[0].Text));
+						alreadyExists = fileName.Equals(fullPath(item));
 						if(alreadyExists) {
 							break;
 						}
@@ -375,7 +380,7 @@ namespace Welveno.Dialogs.SendFax {
 				Hashtable temp = new Hashtable();
 				string tableKey;
 				foreach(ListViewItem item in fileList.Items) {
-					tableKey = System.IO.Path.Combine(item.SubItems[2].Text, item.SubItems[0].Text);
+					tableKey = fullPath(item);
 					if(!temp.ContainsKey(tableKey)) {
 						temp.Add(tableKey, item);
 					} else {
